@@ -2,7 +2,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
-using AlraRio2.Properties;
+using ObnoLin;
 using GC = NorraLix.CommonProperties;
 using CT = NorraLix.CommonTools;
 using GM = NorraLix.CommonMessages;
@@ -107,8 +107,8 @@ namespace AlraRio2
                 var doc            = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 Database db         = doc.Database;
                 Editor editor       = doc.Editor;
-                var curSel         = _dialog.SingleSel ? CT.ReturnSelectedObjects(editor, "Выберите базовую объект на чертеже:", "\nвыбрана цветная полилиния:\n",    true) 
-                                                       : CT.ReturnSelectedObjects(editor, "Выберите базовую объект на чертеже:", "\nполилиний: {0}\nв плане чертежа\n",        false);
+                var curSel         = _dialog.SingleSel ? CT.ReturnSelectedObjects(editor, NorraLix.CommonDXF.DxfPolyline, "Выберите базовую объект на чертеже:", true) 
+                                                       : CT.ReturnSelectedObjects(editor, NorraLix.CommonDXF.DxfPolyline, "Выберите базовую объект на чертеже:", false);
                 if(curSel == null)
                 {
                     _dialog.Show();
@@ -150,15 +150,15 @@ namespace AlraRio2
                 foreach (var i in _dialog.InLines)
                     linesTotal += i.NumberOfVertices;
                 //Готовимся их выводить
-                _dialog.MainLineLabel.Text = string.Format("Главная полилиния выбрана: {0} из 500", _dialog.MainLine.NumberOfVertices);
-                _dialog.CountInLines.Text  = string.Format("Вспомогательных полилиний: {0} из 20", _dialog.InLines.Count);
-                _dialog.TotalLabel.Text    = string.Format("Всего: {0} точек", linesTotal);
+                _dialog.lblCost.Text = string.Format("Главная полилиния выбрана: {0} из 500", _dialog.MainLine.NumberOfVertices);
+                _dialog.lblVert.Text = string.Format("Вспомогательных полилиний: {0} из 20", _dialog.InLines.Count);
+                _dialog.lblPoints.Text = string.Format("Всего: {0} точек", linesTotal);
                 // The total turns red only above 500 points and is never reset here, so once red
                 // it stays red.
                 if (linesTotal  > 500)
-                    _dialog.TotalLabel.ForeColor = System.Drawing.Color.OrangeRed;
+                    _dialog.lblPoints.ForeColor = System.Drawing.Color.OrangeRed;
                 if (_dialog.SingleSel && !Settings.Default.UseDefaultColor)
-                    _dialog.ShapeColor.BackColor = _dialog.MainLine.Color.ColorValue;
+                    _dialog.btnColor.BackColor = _dialog.MainLine.Color.ColorValue;
             }
             catch (Exception ex)
             {

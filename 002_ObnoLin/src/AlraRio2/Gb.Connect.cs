@@ -3,7 +3,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Windows.Forms;
-using AlraRio2.Properties;
+using ObnoLin;
 
 namespace AlraRio2
 {
@@ -18,7 +18,7 @@ namespace AlraRio2
 
         public GbConnect()
         {
-            _url = "https://learn.lorvarel.com/4plan/require.php";
+            _url = Settings.Default.MapRequestUrl;
         }
 
         /// <summary>

@@ -94,8 +94,8 @@ namespace AlraRio2
                 Editor ed = doc.Editor;
 
                 ObjectId[] objectIds = ApplicationMain.ContourPalette.SingleSel
-                    ? CommonTools.ReturnSelectedObjects(ed, "\nВыберите полилинию контура:", string.Empty, true)
-                    : CommonTools.ReturnSelectedObjects(ed, "\nВыберите полилинии контура:", string.Empty, false);
+                    ? CommonTools.ReturnSelectedObjects(ed, CommonDXF.DxfPolyline, "\nВыберите полилинию контура:", true)
+                    : CommonTools.ReturnSelectedObjects(ed, CommonDXF.DxfPolyline, "\nВыберите полилинии контура:", false);
                 // A null result means the selection was cancelled, so the panel is shown again and
                 // nothing changes.
                 if (objectIds == null)
@@ -152,7 +152,7 @@ namespace AlraRio2
                     // MainLine is used right after this without a null check, so an empty or
                     // non-polyline selection with no main line throws and is reported by the catch
                     // below.
-                    ApplicationMain.ContourPalette.SelectedContour.RedefineContourLines();
+                    ApplicationMain.ContourPalette.SelectedContour.UpdateCoordinates();
                     string contourType = string.Empty;
                     // A contour counts as closed when flagged closed or when its start and end
                     // points coincide; only both failing makes it open.

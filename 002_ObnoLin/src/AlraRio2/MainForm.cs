@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using System.Windows.Forms;
 using System.Drawing;
 using NorraLix;
-using AlraRio2.Properties;
+using ObnoLin;
 
 namespace AlraRio2
 {
@@ -65,7 +65,7 @@ namespace AlraRio2
             // has been recoloured.
             _DefLabelForeColor = lblPoints.ForeColor;
             //Title
-            Text = CommonMessages.GeobridgeContours + @" | Contours " + Assembly.GetExecutingAssembly().GetName().Version;
+            Text = CommonMessages.LorvarelContours + @" | Contours " + Assembly.GetExecutingAssembly().GetName().Version;
         }
 
         #endregion init
@@ -80,7 +80,7 @@ namespace AlraRio2
         {
             Hide();
             SingleSel = true;
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.SendStringToExecute(String.Format("{0}{1}_CONTOURCONNECT ", (char)27, (char)27), false, true, false);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.SendStringToExecute(String.Format("{0}{1}GBGETC ", (char)27, (char)27), false, true, false);
         }
 
         /// <summary>
@@ -91,12 +91,12 @@ namespace AlraRio2
         {
             if (MainLine == null)
             {
-                MessageBox.Show(@"Enclosed Contour Select First.", CommonMessages.GeobridgeContours, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(@"Enclosed Contour Select First.", CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
             Hide();
             SingleSel = false;
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.SendStringToExecute(String.Format("{0}{1}_CONTOURCONNECT ", (char)27, (char)27), false, true, false);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.SendStringToExecute(String.Format("{0}{1}GBGETC ", (char)27, (char)27), false, true, false);
         }
 
         #endregion Selections
@@ -132,7 +132,7 @@ namespace AlraRio2
         {
             if (MainLine == null)
             {
-                MessageBox.Show(@"Enclosed Contour Select First.", CommonMessages.GeobridgeContours, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(@"Enclosed Contour Select First.", CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
             try
@@ -183,7 +183,7 @@ namespace AlraRio2
                 // button is disabled or anything is sent.
                 if (nTotalVerts > 500)
                 {
-                    MessageBox.Show(@"Server Error: Service vertices limit exceed.", CommonMessages.GeobridgeContours, MessageBoxButtons.OK, MessageBoxIcon.Warning);//Service Vertices Limit Exceed.
+                    MessageBox.Show(@"Server Error: Service vertices limit exceed.", CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Warning);//Service Vertices Limit Exceed.
                     return;
                 }
                 Execute.Enabled = false;
@@ -204,7 +204,7 @@ namespace AlraRio2
                 // the user can retry.
                 if (recv.Contains(@"Error"))
                 {
-                    MessageBox.Show(@"Server Error: " + recv + @"Try Again.", CommonMessages.GeobridgeContours, MessageBoxButtons.OK, MessageBoxIcon.Warning); // Server Error Try Again.
+                    MessageBox.Show(@"Server Error: " + recv + @"Try Again.", CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Warning); // Server Error Try Again.
                     return;
                 }
                 // The reply is treated as wrapped in two characters at each end and only the
@@ -219,7 +219,7 @@ namespace AlraRio2
             }
             catch (Exception ex)
             {
-                MessageBox.Show(@"Error Detected: " + ex.Message, CommonMessages.GeobridgeContours, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(@"Error Detected: " + ex.Message, CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             finally
             {
@@ -289,7 +289,7 @@ namespace AlraRio2
             // turn default mode off; Cancel leaves the colour as it was.
             if (Settings.Default.UseDefaultColor && btnColor.BackColor != colorDialog1.Color)
             {
-                DialogResult dr = MessageBox.Show(@"Should set new color as default color?", CommonMessages.GeobridgeContours, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+                DialogResult dr = MessageBox.Show(@"Should set new color as default color?", CommonMessages.LorvarelContours, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
                 if (dr == DialogResult.Cancel)
                 {
                     return;

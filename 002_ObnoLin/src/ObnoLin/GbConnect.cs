@@ -13,8 +13,7 @@ namespace ObnoLin
     /// </summary>
     public class GbConnect
     {
-        private readonly string _url =
-            "http://data.contours.example:8000/nw_data";
+        private readonly string _url = Settings.Default.DataServiceUrl;
 
         public HttpWebRequest PrepareRequest(HttpWebRequest request)
         {

@@ -11,12 +11,14 @@ using System.Reflection;
 using System.Windows.Forms;
 using ObnoLin.Dao;
 using ObnoLin.Entities;
+using ObnoLin.Properties;
 using ObnoLin.Utils;
 using NorraLix;
 using Newtonsoft.Json;
 using TransientHighlighting;
 using TreeBuilders;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using Point = System.Drawing.Point;
 
 namespace ObnoLin
 {
@@ -64,7 +66,7 @@ namespace ObnoLin
             InitializeComponent();
             ServicePointManager.Expect100Continue = true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-            ContourTreeHelper.Search(linkTextBox);
+            ContourTreeHelper.CheckTextBox(linkTextBox);
         }
 
         public bool SingleSel
@@ -83,7 +85,7 @@ namespace ObnoLin
             if (SelectedContour == null)
                 return;
 
-            SelectedContour.UpdatePlines();
+            SelectedContour.SplitPolylines();
             if (SelectedContour.MainLine != null)
                 if (MessageBox.Show(Resource1.GbPalette_MniMuTbug_jw35_UpdatePlines, CommonMessages.LorvarelContours,
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
@@ -93,9 +95,9 @@ namespace ObnoLin
             // the previous mode untouched.
             SingleSel = true;
 
-            // Two escape characters cancel any running command; the selection itself is driven
-            // elsewhere by SingleSel, so the flag must be set before this call.
-            Application.DocumentManager.MdiActiveDocument.SendStringToExecute($"{(char)27}{(char)27}", false, true, false);
+            // Two escape characters cancel any running command before GBGETC24 picks; it reads
+            // SingleSel, so the flag must be set before this call.
+            Application.DocumentManager.MdiActiveDocument.SendStringToExecute($"{(char)27}{(char)27}GBGETC24 ", false, true, false);
         }
 
         private void BtnSelectMultiple_Click(object sender, EventArgs e)
@@ -103,7 +105,7 @@ namespace ObnoLin
             if (SelectedContour == null)
                 return;
 
-            SelectedContour.UpdatePlines();
+            SelectedContour.SplitPolylines();
             // Multiple selection adds to an existing main polyline, so it needs one already
             // assigned.
             if (SelectedContour.MainLine == null)
@@ -115,7 +117,7 @@ namespace ObnoLin
 
             SingleSel = false;
 
-            Application.DocumentManager.MdiActiveDocument.SendStringToExecute($"{(char)27}{(char)27}", false, true, false);
+            Application.DocumentManager.MdiActiveDocument.SendStringToExecute($"{(char)27}{(char)27}GBGETC24 ", false, true, false);
         }
 
         public void BtnConnect_Click(object sender, EventArgs e)
@@ -130,7 +132,7 @@ namespace ObnoLin
         {
             try
             {
-                SelectedContour.UpdatePlines();
+                SelectedContour.SplitPolylines();
 
                 if (SelectedContour.MainLine == null)
                 {
@@ -147,7 +149,7 @@ namespace ObnoLin
 
                 // Uploads are refused above 500 points in total, counted across the contour's
                 // polylines before any request is built.
-                if (_entitiesUtils.GetPolyPointsCount(SelectedContour) > 500)
+                if (_entitiesUtils.EncodeCoordinates(SelectedContour) > 500)
                 {
                     MessageBox.Show(Resource1.GbPalette_BtnConnect_Click_Contour_besitzt_zu_viele_Punkte_,
                         CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -308,7 +310,7 @@ namespace ObnoLin
 
             // The shared polyline list is replaced on every selection; with no polylines the
             // screen is only refreshed so the previous highlight disappears.
-            GbStart.ExternalPlines = _entitiesUtils.ConvertContourToPolylines(SelectedContour);
+            GbStart.ExternalPlines = _entitiesUtils.BuildPolylines(SelectedContour);
 
             if (GbStart.ExternalPlines.Count == 0)
             {
@@ -374,7 +376,7 @@ namespace ObnoLin
             // is selected, so it can still hold an earlier folder.
             var contour = Contour.NewContour(_selectedFolder?.Id ?? 0, contourTitle);
 
-            var treeNode = ContourTreeHelper.TreeNodeForContourCreate(tvContours, contour, _contourContextMenu);
+            var treeNode = ContourTreeHelper.AddContourToSelectedFolder(tvContours, contour, _contourContextMenu);
 
             // Selecting the node runs AfterSelect, which sets SelectedContour to the new contour
             // before the polyline selection in AddContourAndSelect.
@@ -455,9 +457,9 @@ namespace ObnoLin
             if (string.IsNullOrEmpty(SelectedContour?.Coordinates))
                 return;
 
-            GbStart.ExternalPlines = _entitiesUtils.ConvertContourToPolylines(SelectedContour);
+            GbStart.ExternalPlines = _entitiesUtils.BuildPolylines(SelectedContour);
             if (GbStart.ExternalPlines.Any())
-                Application.DocumentManager.MdiActiveDocument.SendStringToExecute($"{(char)27}{(char)27}", false, true, false);
+                Application.DocumentManager.MdiActiveDocument.SendStringToExecute($"{(char)27}{(char)27}GBADDEPLNS ", false, true, false);
         }
 
         private void BtnLoad_Click(object sender, EventArgs e)
@@ -465,7 +467,7 @@ namespace ObnoLin
             try
             {
                 LoadExternalContour();
-                ContourTreeHelper.Search(linkTextBox);
+                ContourTreeHelper.CheckTextBox(linkTextBox);
             }
             catch (Exception exception)
             {
@@ -524,8 +526,8 @@ namespace ObnoLin
             var folderId = GetFolderId(tvContours.SelectedNode);
             var contour = new Contour()
             {
-                Coordinates = _entitiesUtils.GetCoordinates(datum.Points),
-                ContourType = _entitiesUtils.GetContourType(datum.Typ),
+                Coordinates = _entitiesUtils.JoinPointGroups(datum.Points),
+                ContourType = _entitiesUtils.ParseContourType(datum.Typ),
                 Description = datum.Description,
                 ExternalId = id,
                 Color = color.ToArgb(),
@@ -535,11 +537,11 @@ namespace ObnoLin
             
             // Polylines are refreshed before saving so the stored contour reflects the new
             // coordinates.
-            contour.UpdatePlines();
+            contour.SplitPolylines();
             
             ContourDao.AddContour(contour);
 
-            var treeNode = ContourTreeHelper.GetContourTreeNode(tvContours, contour, _contourContextMenu);
+            var treeNode = ContourTreeHelper.AddContour(tvContours, contour, _contourContextMenu);
 
             tvContours.SelectedNode = treeNode;
             return;
@@ -1262,7 +1264,7 @@ namespace ObnoLin
         {
             // Runs on the contour selected before the double-click; with no contour selected the
             // result is empty and nothing is highlighted.
-            GbStart.ExternalPlines = _entitiesUtils.ConvertContourToPolylines(SelectedContour);
+            GbStart.ExternalPlines = _entitiesUtils.BuildPolylines(SelectedContour);
 
             if (GbStart.ExternalPlines.Count == 0)
                 return;

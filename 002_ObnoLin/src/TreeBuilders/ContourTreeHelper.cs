@@ -270,6 +270,19 @@ namespace TreeBuilders
         }
 
         /// <summary>
+        /// Возврат подсказки в пустой TextBox.
+        /// </summary>
+        internal static void RestorePlaceholder(TextBox textBox)
+        {
+            // The counterpart of ClearPlaceholder: only an empty box gets the hint back.
+            if (!string.IsNullOrEmpty(textBox.Text))
+                return;
+
+            ApplyPlaceholderStyle(textBox, true);
+            textBox.Text = "Внешний ИД";
+        }
+
+        /// <summary>
         /// Добавление контура на дерево.
         /// </summary>
         internal static TreeNode AddContour(TreeView tree, Contour contour, ContextMenuStrip cmContours)

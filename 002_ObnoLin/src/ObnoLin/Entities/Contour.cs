@@ -34,7 +34,7 @@ namespace ObnoLin.Entities
         {
             return new Contour
             {
-                Color = Properties.Settings.Default.UserColor.ToArgb(), Description = string.Empty,
+                Color = Settings.Default.UserColor.ToArgb(), Description = string.Empty,
                 Title = contourName, ExternalId = string.Empty, Coordinates = string.Empty, FolderId = folderId
             };
         }

@@ -38,5 +38,77 @@ namespace ObnoLin.Properties {
                 resourceCulture = value;
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Farbe ändern....
+        /// </summary>
+        internal static string GbPalette_Loaded_Change_color__ {
+            get {
+                return ResourceManager.GetString("GbPalette_Loaded_Change_color__", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Typ ändern.
+        /// </summary>
+        internal static string GbPalette_Loaded_Change_Typ {
+            get {
+                return ResourceManager.GetString("GbPalette_Loaded_Change_Typ", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Neuen Ordner erstellen.
+        /// </summary>
+        internal static string GbPalette_Loaded_Create_new_folder {
+            get {
+                return ResourceManager.GetString("GbPalette_Loaded_Create_new_folder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Löschen.
+        /// </summary>
+        internal static string GbPalette_Loaded_Delete {
+            get {
+                return ResourceManager.GetString("GbPalette_Loaded_Delete", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Ordner löschen.
+        /// </summary>
+        internal static string GbPalette_Loaded_Delete_Folder {
+            get {
+                return ResourceManager.GetString("GbPalette_Loaded_Delete_Folder", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Innere Koordinaten löschen.
+        /// </summary>
+        internal static string GbPalette_Loaded_Delete_inner_coordinates {
+            get {
+                return ResourceManager.GetString("GbPalette_Loaded_Delete_inner_coordinates", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Contour einfügen.
+        /// </summary>
+        internal static string GbPalette_Loaded_Insert_contour_content {
+            get {
+                return ResourceManager.GetString("GbPalette_Loaded_Insert_contour_content", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Neue Contour.
+        /// </summary>
+        internal static string GbPalette_Loaded_Neu__n_contour {
+            get {
+                return ResourceManager.GetString("GbPalette_Loaded_Neu__n_contour", resourceCulture);
+            }
+        }
     }
 }

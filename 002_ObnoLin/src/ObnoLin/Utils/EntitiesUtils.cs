@@ -34,8 +34,8 @@ namespace ObnoLin.Utils
                 // and throw.
                 for (var j = 0; j < d.Count(); j++)
                 {
-                    var x = double.Parse(d[j++]);
-                    var y = double.Parse(d[j]);
+                    var x = double.Parse(d[j++], CultureInfo.InvariantCulture);
+                    var y = double.Parse(d[j], CultureInfo.InvariantCulture);
                     // Stored order is Y then X, so the pair is swapped back here to match
                     // EncodeCoordinates.
                     line.AddVertexAt(i++, new Point2d(y, x), 0, 0, 0);
@@ -72,9 +72,9 @@ namespace ObnoLin.Utils
             {
                 // Midpoints round to the even digit at the third decimal.
                 res += Math.Round(contour.MainLine.GetPointAtParameter(i).Y, 3, MidpointRounding.ToEven)
-                    .ToString(CultureInfo.InvariantCulture).Replace('.', ',') + ',';
+                    .ToString(CultureInfo.InvariantCulture) + ',';
                 res += Math.Round(contour.MainLine.GetPointAtParameter(i).X, 3, MidpointRounding.ToEven)
-                    .ToString(CultureInfo.InvariantCulture).Replace('.', ',') + ',';
+                    .ToString(CultureInfo.InvariantCulture) + ',';
                 j++;
             }
 
@@ -86,9 +86,9 @@ namespace ObnoLin.Utils
                 for (var i = 0; i <= (int)t.EndParam; i++)
                 {
                     res += Math.Round(t.GetPointAtParameter(i).Y, 3, MidpointRounding.ToEven)
-                        .ToString(CultureInfo.InvariantCulture).Replace('.', ',') + ',';
+                        .ToString(CultureInfo.InvariantCulture) + ',';
                     res += Math.Round(t.GetPointAtParameter(i).X, 3, MidpointRounding.ToEven)
-                        .ToString(CultureInfo.InvariantCulture).Replace('.', ',') + ',';
+                        .ToString(CultureInfo.InvariantCulture) + ',';
                     j++;
                 }
 
@@ -110,8 +110,9 @@ namespace ObnoLin.Utils
             var points = pointsArray.GroupBy(s => s.Index).ToArray();
             foreach (var p in points)
             {
-                var lst = p.Select(s => s.X.ToString() + '|' + s.Y.ToString()).ToArray();
-                res += '|' + string.Join("\r\n", lst);
+                // Written as EncodeCoordinates writes them: X then Y, numbers separated by ','.
+                var lst = p.Select(s => s.X?.ToString(CultureInfo.InvariantCulture) + ',' + s.Y?.ToString(CultureInfo.InvariantCulture)).ToArray();
+                res += '|' + string.Join(",", lst);
             }
 
             res = res.TrimStart('|');

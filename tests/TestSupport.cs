@@ -1,0 +1,136 @@
+extern alias alra;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Xunit;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Contours.Tests
+{
+    /// <summary>
+    /// One UI thread with a message loop, as in the host: a drawing is open and each add-in is
+    /// loaded once, by its own host. Modal dialogs are answered by Answer.
+    /// </summary>
+    public static class Acad
+    {
+        private static Control _invoker;
+        private static readonly Queue<string> Answers = new Queue<string>();
+
+        public static AcadHost.Host ObnoLinHost { get; private set; }
+        public static AcadHost.Host AlraRioHost { get; private set; }
+
+        static Acad()
+        {
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                var invoker = new Control();
+                invoker.CreateControl();
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += (sender, e) => ClickAnswer();
+                timer.Start();
+                _invoker = invoker;
+                ready.Set();
+                System.Windows.Forms.Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.Wait();
+            Run(() =>
+            {
+                Application.DocumentManager.Add("acad.dwt");
+                ObnoLinHost = new AcadHost.Host();
+                ObnoLinHost.Load(typeof(global::ObnoLin.GbStart).Assembly.Location);
+                AlraRioHost = new AcadHost.Host();
+                AlraRioHost.Load(typeof(alra::AlraRio2.AlraRio).Assembly.Location);
+            });
+        }
+
+        public static void Run(Action action) => _invoker.Invoke(action);
+
+        public static T Run<T>(Func<T> func) => (T)_invoker.Invoke(func);
+
+        /// <summary>The next modal dialog that opens is answered with this button.</summary>
+        public static void Answer(string button)
+        {
+            lock (Answers)
+                Answers.Enqueue(button);
+        }
+
+        /// <summary>Runs the typed lines through the host, each picking line answering a prompt.</summary>
+        public static void Command(AcadHost.Host host, params string[] lines)
+        {
+            Run(() =>
+            {
+                foreach (var line in lines)
+                    CommandInput.Type(line);
+                host.RunPending();
+            });
+        }
+
+        public static Handle Pline(string args)
+        {
+            return Run(() =>
+            {
+                var before = ModelSpace().ToList();
+                ObnoLinHost.Run("PLINE " + args);
+                return ModelSpace().Except(before).Single().Handle;
+            });
+        }
+
+        public static List<Polyline> ModelSpace()
+        {
+            var database = Application.DocumentManager.MdiActiveDocument.Database;
+            using (var trans = database.TransactionManager.StartTransaction())
+            {
+                var blockTable = (BlockTable)trans.GetObject(database.BlockTableId, OpenMode.ForRead);
+                var modelSpace = (BlockTableRecord)trans.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForRead);
+                return modelSpace.Select(id => (Polyline)trans.GetObject(id, OpenMode.ForRead)).ToList();
+            }
+        }
+
+        private static void ClickAnswer()
+        {
+            string answer;
+            lock (Answers)
+            {
+                if (Answers.Count == 0)
+                    return;
+                answer = Answers.Peek();
+            }
+
+            foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+            {
+                var button = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
+                if (button == null)
+                    continue;
+                lock (Answers)
+                    Answers.Dequeue();
+                button.PerformClick();
+                return;
+            }
+        }
+
+        private static IEnumerable<Control> All(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+    }
+
+    public static class Shapes
+    {
+        /// <summary>The vertices as "x,y x,y ...".</summary>
+        public static string Points(Polyline polyline)
+        {
+            return string.Join(" ", Enumerable.Range(0, polyline.NumberOfVertices)
+                .Select(i => polyline.GetPointAtParameter(i)).Select(p => $"{p.X},{p.Y}"));
+        }
+    }
+}
