@@ -2,6 +2,7 @@ extern alias alra;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -20,13 +21,28 @@ namespace Contours.Tests
     /// </summary>
     public static class Acad
     {
-        private static Control _invoker;
+        private static readonly object Gate = new object();
         private static readonly Queue<string> Answers = new Queue<string>();
+        private static Control _invoker;
+        private static DateTime? _unexpectedSince;
+        private static AcadHost.Host _obnoLinHost;
+        private static AcadHost.Host _alraRioHost;
 
-        public static AcadHost.Host ObnoLinHost { get; private set; }
-        public static AcadHost.Host AlraRioHost { get; private set; }
+        public static AcadHost.Host ObnoLinHost => Started(() => _obnoLinHost);
+        public static AcadHost.Host AlraRioHost => Started(() => _alraRioHost);
 
-        static Acad()
+        private static T Started<T>(Func<T> value)
+        {
+            lock (Gate)
+            {
+                if (_invoker == null)
+                    Start();
+            }
+
+            return value();
+        }
+
+        private static void Start()
         {
             var ready = new ManualResetEventSlim();
             var thread = new Thread(() =>
@@ -43,19 +59,31 @@ namespace Contours.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.Wait();
-            Run(() =>
+            _invoker.Invoke((Action)(() =>
             {
                 Application.DocumentManager.Add("acad.dwt");
-                ObnoLinHost = new AcadHost.Host();
-                ObnoLinHost.Load(typeof(global::ObnoLin.GbStart).Assembly.Location);
-                AlraRioHost = new AcadHost.Host();
-                AlraRioHost.Load(typeof(alra::AlraRio2.AlraRio).Assembly.Location);
-            });
+                _obnoLinHost = new AcadHost.Host();
+                _obnoLinHost.Load(typeof(global::ObnoLin.GbStart).Assembly.Location);
+                _alraRioHost = new AcadHost.Host();
+                _alraRioHost.Load(typeof(alra::AlraRio2.AlraRio).Assembly.Location);
+            }));
         }
 
-        public static void Run(Action action) => _invoker.Invoke(action);
+        public static void Run(Action action) => Started(() => _invoker).Invoke(action);
 
-        public static T Run<T>(Func<T> func) => (T)_invoker.Invoke(func);
+        public static T Run<T>(Func<T> func) => (T)Started(() => _invoker).Invoke(func);
+
+        /// <summary>Calls a handler of the control, as its button or menu item does.</summary>
+        public static void Click(object control, string handler, EventArgs e = null)
+        {
+            Run(() => control.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .Invoke(control, new object[] { null, e ?? EventArgs.Empty }));
+        }
+
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
 
         /// <summary>The next modal dialog that opens is answered with this button.</summary>
         public static void Answer(string button)
@@ -98,15 +126,28 @@ namespace Contours.Tests
 
         private static void ClickAnswer()
         {
-            string answer;
+            var dialogs = System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray();
+            string answer = null;
             lock (Answers)
             {
-                if (Answers.Count == 0)
-                    return;
-                answer = Answers.Peek();
+                if (Answers.Count > 0)
+                    answer = Answers.Peek();
             }
 
-            foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+            if (answer == null)
+            {
+                // A dialog that no test expects is closed after a while, so that the test fails
+                // instead of waiting for ever.
+                _unexpectedSince = dialogs.Length == 0 ? (DateTime?)null : _unexpectedSince ?? DateTime.Now;
+                if (_unexpectedSince == null || DateTime.Now - _unexpectedSince < TimeSpan.FromSeconds(5))
+                    return;
+                Console.WriteLine("unexpected dialog: " + string.Join(" ", All(dialogs[0]).Select(c => c.Text)));
+                dialogs[0].Close();
+                _unexpectedSince = null;
+                return;
+            }
+
+            foreach (var form in dialogs)
             {
                 var button = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
                 if (button == null)

@@ -66,9 +66,9 @@ namespace ObnoLin.Utils
         {
             var j = 0;
             var res = string.Empty;
-            // Vertex parameters are whole numbers, so stepping by 1 up to EndParam visits every
-            // vertex.
-            for (var i = 0; i <= (int)contour.MainLine.EndParam; i++)
+            // Vertex parameters are whole numbers, so stepping by 1 visits every vertex; a closed
+            // polyline's last parameter is its first vertex again and is not written twice.
+            for (var i = 0; i < contour.MainLine.NumberOfVertices; i++)
             {
                 // Midpoints round to the even digit at the third decimal.
                 res += Math.Round(contour.MainLine.GetPointAtParameter(i).Y, 3, MidpointRounding.ToEven)
@@ -83,7 +83,7 @@ namespace ObnoLin.Utils
             foreach (var t in contour.InLines)
             {
                 res += '|';
-                for (var i = 0; i <= (int)t.EndParam; i++)
+                for (var i = 0; i < t.NumberOfVertices; i++)
                 {
                     res += Math.Round(t.GetPointAtParameter(i).Y, 3, MidpointRounding.ToEven)
                         .ToString(CultureInfo.InvariantCulture) + ',';
