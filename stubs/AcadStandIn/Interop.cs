@@ -45,7 +45,7 @@ namespace Autodesk.AutoCAD.Interop
 
     public class AcadPreferencesFiles : AcadObject
     {
-        private string _supportPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
+        private string _supportPath = Path.Combine(Path.GetDirectoryName(typeof(AcadPreferencesFiles).Assembly.Location), "Support");
 
         public override string SupportPath
         {
