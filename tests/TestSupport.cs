@@ -82,7 +82,12 @@ namespace Contours.Tests
 
         public static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+            return Field<T>(owner, owner.GetType(), name);
+        }
+
+        public static T Field<T>(object owner, Type type, string name)
+        {
+            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
         }
 
         /// <summary>The next modal dialog that opens is answered with this button.</summary>
@@ -141,7 +146,8 @@ namespace Contours.Tests
                 _unexpectedSince = dialogs.Length == 0 ? (DateTime?)null : _unexpectedSince ?? DateTime.Now;
                 if (_unexpectedSince == null || DateTime.Now - _unexpectedSince < TimeSpan.FromSeconds(5))
                     return;
-                Console.WriteLine("unexpected dialog: " + string.Join(" ", All(dialogs[0]).Select(c => c.Text)));
+                Console.WriteLine("unexpected dialog: " + dialogs[0].Text + ": " + string.Join(" ", dialogs[0].GetType()
+                    .GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(dialogs[0]))));
                 dialogs[0].Close();
                 _unexpectedSince = null;
                 return;
