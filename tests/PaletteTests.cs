@@ -103,13 +103,17 @@ namespace Contours.Tests
         }
 
         [Fact]
-        public void SelectingAContour_HighlightsItsPolylines_AndEscapeClearsThem()
+        public void SelectingAContour_HighlightsItsPolylines_DoubleClickZooms_AndEscapeClears()
         {
             var palette = ShowPalette();
             var contour = NewContourWithPolylines(palette, out _, out _);
             Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
 
             Acad.Run(() => palette.tvContours.SelectedNode = NodeOf(palette, t => t == contour));
+            Assert.Equal(2, TransientManager.CurrentTransientManager.Transients.Count);
+            Acad.Click(palette, "TvContours_NodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(null, MouseButtons.Left, 2, 0, 0));
+            var view = Acad.Run(() => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.GetCurrentView());
+            Assert.Equal((5.0, 5.0, 10.0), (view.CenterPoint.X, view.CenterPoint.Y, view.Width));
             Assert.Equal(2, TransientManager.CurrentTransientManager.Transients.Count);
 
             Acad.Click(palette, "MainDialog_Window_KeyDown", new KeyEventArgs(Keys.Escape));
