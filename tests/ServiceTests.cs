@@ -107,6 +107,21 @@ namespace Contours.Tests
         }
 
         [Fact]
+        public void ContourOfMoreThan500Points_IsNotPublished()
+        {
+            var palette = PaletteWithContour(out var contour);
+            var big = Acad.Pline(string.Join(" ", Enumerable.Range(0, 501).Select(i => $"{i},{i % 2}")));
+            Acad.Answer("Yes");
+            Acad.Click(palette, "BtnSelectSingle_Click");
+            Acad.Command(Acad.ObnoLinHost, big.ToString());
+
+            Acad.Answer("OK");
+            Acad.Click(palette, "BtnConnect_Click");
+
+            Assert.True(string.IsNullOrEmpty(new ContourMongoDao().GetContours().Single(c => c.Id == contour.Id).ExternalId));
+        }
+
+        [Fact]
         public void LoadButton_ReportsALinkWithoutIdAndAnUnknownId()
         {
             var palette = PaletteWithContour(out _);

@@ -13,8 +13,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum OpenMode
     {
         ForRead,
-        ForWrite,
-        ForNotify
+        ForWrite
     }
 
     public enum DxfCode
@@ -71,11 +70,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId ObjectId { get; internal set; }
         public Handle Handle => ObjectId.Handle;
         public Database Database => ObjectId.Database;
-        public bool IsDisposed { get; private set; }
 
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 

@@ -11,7 +11,6 @@ namespace Autodesk.AutoCAD.EditorInput
 {
     public enum PromptStatus
     {
-        None,
         OK,
         Cancel,
         Error
@@ -50,7 +49,6 @@ namespace Autodesk.AutoCAD.EditorInput
             _ids = ids;
         }
 
-        public int Count => _ids.Length;
         public ObjectId[] GetObjectIds() => (ObjectId[])_ids.Clone();
     }
 

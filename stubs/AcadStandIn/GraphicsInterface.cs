@@ -13,8 +13,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     public enum TransientDrawingMode
     {
         Main,
-        Highlight,
-        DirectShortTerm
+        Highlight
     }
 
     public class TransientManager

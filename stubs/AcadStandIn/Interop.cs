@@ -64,12 +64,7 @@ namespace Autodesk.AutoCAD.Interop
 
         public override int Count => _groups.Count;
 
-        public override object Item(object index)
-        {
-            if (index is string name)
-                return _groups.First(g => g.Name == name);
-            return _groups[Convert.ToInt32(index)];
-        }
+        public override object Item(object index) => _groups[Convert.ToInt32(index)];
 
         /// <summary>Loads a menu file; the group takes the name that the file gives its MenuGroup.</summary>
         public override object Load(string menuFileName)
