@@ -51,6 +51,8 @@ namespace Contours.Tests
         public void PublishedContour_LoadsBackThroughItsLink_WithTheSamePolylines()
         {
             var palette = PaletteWithContour(out var contour);
+            var red = System.Drawing.Color.FromArgb(255, 0, 0);
+            Settings.Default.UserColor = red;
 
             Acad.Click(palette, "BtnConnect_Click");
 
@@ -67,6 +69,7 @@ namespace Contours.Tests
             Assert.Equal(contour.ExternalId, loaded.ExternalId);
             Assert.Equal(contour.Title, loaded.Title);
             Assert.Equal(1, loaded.ContourType);
+            Assert.Equal(red.ToArgb(), loaded.Color);
             var utils = new EntitiesUtils();
             Assert.Equal(utils.BuildPolylines(contour).Select(Shapes.Points), utils.BuildPolylines(loaded).Select(Shapes.Points));
             Assert.Contains(new ContourMongoDao().GetContours(), c => c.Id == loaded.Id);

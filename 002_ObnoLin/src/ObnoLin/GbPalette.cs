@@ -239,9 +239,7 @@ namespace ObnoLin
 
         private static string GetColorAsString(Color color)
         {
-            // The three components are joined with no separator or padding, so R=1,G=23,B=4 and
-            // R=12,G=3,B=4 both give "1234".
-            return $"{color.R}{color.G}{color.B}";
+            return ColorTranslator.ToHtml(color);
         }
 
         private void LnkLocation_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
