@@ -48,6 +48,17 @@ namespace Contours.Tests
         }
 
         [Fact]
+        public void UpdateContour_IsSerializedWithEveryField_AndPublicUnderItsWireName()
+        {
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(new UpdateContour { id = 5, title = "T", parent = 3, ispublic = true });
+
+            Assert.Contains("\"id\":5", json);
+            Assert.Contains("\"title\":\"T\"", json);
+            Assert.Contains("\"parent\":3", json);
+            Assert.Contains("\"public\":true", json);
+        }
+
+        [Fact]
         public void JoinPointGroups_ThenBuildPolylines_GivesTheServicePointsBack()
         {
             var points = new[]

@@ -87,6 +87,26 @@ namespace Contours.Tests
         }
 
         [Fact]
+        public void Gbgetc24_InAPaperSpaceLayout_EscapeEndsTheSinglePick()
+        {
+            var palette = ShowPalette();
+            var main = Acad.Pline("0,0 10,0 10,10 CLOSE").ToString();
+            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("TILEMODE", (short)0);
+            try
+            {
+                Acad.Click(palette, "AddContour");
+                Acad.Command(Acad.ObnoLinHost, string.Empty, main);
+            }
+            finally
+            {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("TILEMODE", (short)1);
+            }
+
+            Assert.Null(palette.SelectedContour.MainLine);
+        }
+
+        [Fact]
         public void Gbaddeplns_AppendsTheContoursPolylinesToModelSpace_AndSelectsThem()
         {
             var palette = ShowPalette();
@@ -154,6 +174,49 @@ namespace Contours.Tests
             Assert.DoesNotContain(dao.GetFolders(), f => f.Id == root.Id || f.Id == sub.Id);
             Assert.DoesNotContain(dao.GetContours(), c => c.Id == contour.Id);
             Assert.DoesNotContain(Acad.Run(() => All(palette.tvContours.Nodes).ToList()), n => n == rootNode);
+        }
+
+        [Fact]
+        public void NewContour_BesideATopLevelContour_IsStoredAtTheTopAfterAFolderWasSelected()
+        {
+            var palette = ShowPalette();
+            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
+            Acad.Click(palette, "MniAddRootFolder_Click");
+            var folderNode = palette.tvContours.SelectedNode;
+            Acad.Run(() => folderNode.EndEdit(true));
+            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
+            Acad.Click(palette, "MniAddRootContour_Click");
+            Acad.Command(Acad.ObnoLinHost, string.Empty);
+            var topNode = palette.tvContours.SelectedNode;
+
+            Acad.Run(() => palette.tvContours.SelectedNode = folderNode);
+            Acad.Run(() => palette.tvContours.SelectedNode = topNode);
+            Acad.Click(palette, "AddContour");
+            Acad.Command(Acad.ObnoLinHost, string.Empty);
+
+            Assert.Null(palette.tvContours.SelectedNode.Parent);
+            Assert.Equal(0, Stored(palette.SelectedContour.Id).FolderId);
+        }
+
+        [Fact]
+        public void Description_IsSavedWhenTheFocusLeavesTheBox_BeforeAnotherNodeIsSelected()
+        {
+            var palette = ShowPalette();
+            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
+            Acad.Click(palette, "MniAddRootFolder_Click");
+            var folder = (Folder)palette.tvContours.SelectedNode.Tag;
+            Acad.Run(() => palette.tvContours.SelectedNode.EndEdit(true));
+            var box = Acad.Field<TextBox>(palette, "txtDescription");
+
+            Acad.Run(() =>
+            {
+                box.Focus();
+                box.Text = "Typed";
+                palette.tvContours.Focus();
+                palette.tvContours.SelectedNode = palette.tvContours.Nodes[0];
+            });
+
+            Assert.Equal("Typed", new ContourMongoDao().GetFolders().Single(f => f.Id == folder.Id).Description);
         }
 
         [Fact]

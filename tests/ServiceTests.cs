@@ -53,6 +53,7 @@ namespace Contours.Tests
             var palette = PaletteWithContour(out var contour);
             var red = System.Drawing.Color.FromArgb(255, 0, 0);
             Settings.Default.UserColor = red;
+            contour.Title = "Wiese & Wald";
 
             Acad.Click(palette, "BtnConnect_Click");
 

@@ -72,6 +72,14 @@ namespace Contours.Tests
             Assert.Same(folder, ContourTreeHelper.AddContour(tree, new Contour { FolderId = 4 }, null).Parent);
             tree.SelectedNode = null;
             Assert.Null(ContourTreeHelper.AddContour(tree, new Contour { FolderId = 4 }, null).Parent);
+            tree.SelectedNode = root;
+            Assert.Null(ContourTreeHelper.AddContour(tree, new Contour { FolderId = 4 }, null).Parent);
+        }
+
+        [Fact]
+        public void ContourDao_OpensTheOldStoreThroughAConnectionString()
+        {
+            Assert.IsNotType<System.ArgumentException>(Record.Exception(() => new ContourDao().GetContours()));
         }
 
         [Fact]

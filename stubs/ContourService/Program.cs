@@ -66,7 +66,7 @@ namespace ContourService
         private static Dictionary<string, string> ParseForm(string body)
         {
             return body.Split('&').Select(p => p.Split(new[] { '=' }, 2))
-                .ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : string.Empty);
+                .ToDictionary(p => WebUtility.UrlDecode(p[0]), p => p.Length > 1 ? WebUtility.UrlDecode(p[1]) : string.Empty);
         }
 
         private static Dictionary<string, string> ParseTagged(string body)

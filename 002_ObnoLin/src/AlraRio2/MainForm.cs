@@ -231,7 +231,8 @@ namespace AlraRio2
 
         /// <summary>
         /// Clears the selection after a successful send, so the next send needs a new outline. The
-        /// name is saved only when the user chose to keep it; otherwise it gets a fresh timestamp.
+        /// settings are saved when the user chose to keep the name or the comment; a name not kept
+        /// gets a fresh timestamp.
         /// </summary>
         private void ResetAfterExecution()
         {
@@ -245,7 +246,7 @@ namespace AlraRio2
                 CultureInfo culture = new CultureInfo("en-US");
                 txtName.Text = "New Contour " + DateTime.Now.ToString(culture);
             }
-            else
+            if (Settings.Default.SaveNameC || Settings.Default.SaveCommentC)
             {
                 Settings.Default.Save();
             }

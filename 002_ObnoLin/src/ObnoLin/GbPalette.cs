@@ -172,8 +172,8 @@ namespace ObnoLin
                 {
                     $"Version={Assembly.GetExecutingAssembly().GetName().Version}",
                     $"{GlobalConstants.ColorParameter}={userColor}",
-                    $"Titel={SelectedContour.Title}",
-                    $"Beschreibung={SelectedContour.Description}",
+                    $"Titel={WebUtility.UrlEncode(SelectedContour.Title)}",
+                    $"Beschreibung={WebUtility.UrlEncode(SelectedContour.Description)}",
                     $"Punkte={SelectedContour.Coordinates}",
                     $"Typ={contourType}"
                 };
@@ -263,6 +263,7 @@ namespace ObnoLin
             // A node's Tag decides what it is: a Contour, a Folder, or null for the root
             // "Contours" node, which gets the settings panel instead.
             SelectedContour = tvContours.SelectedNode?.Tag as Contour;
+            _selectedFolder = tvContours.SelectedNode?.Parent?.Tag as Folder;
 
             if (SelectedContour != null)
             {
@@ -369,9 +370,8 @@ namespace ObnoLin
         {
             var contourTitle = ContourTreeHelper.GetNewNodeName(tvContours, Settings.Default.AddDateToContourName);
 
-            // A new contour goes into the selected folder, or to the top level (0) when none is
-            // selected. _selectedFolder is only set in AfterSelect and not cleared when a contour
-            // is selected, so it can still hold an earlier folder.
+            // A new contour goes into the selected folder, or the folder of the selected contour,
+            // or to the top level (0) when there is none; AfterSelect sets _selectedFolder so.
             var contour = Contour.NewContour(_selectedFolder?.Id ?? 0, contourTitle);
 
             var treeNode = ContourTreeHelper.AddContourToSelectedFolder(tvContours, contour, _contourContextMenu);
@@ -427,8 +427,8 @@ namespace ObnoLin
 
         private void UpdateFolderDescription(Folder selectedFolder)
         {
-            // Called on MouseLeave, so it runs often; nothing is written unless the text really
-            // changed.
+            // Called on Leave and MouseLeave, so it runs often; nothing is written unless the text
+            // really changed.
             if (selectedFolder.Description == txtDescription.Text)
                 return;
 
@@ -918,8 +918,8 @@ namespace ObnoLin
 
         private void UpdateContours()
         {
-            // The old data file only exists before migration; it is deleted after the attempt, so
-            // this runs only once.
+            // The old data file only exists before migration; it is deleted once a migration
+            // succeeds, so this runs until one does.
             if (!File.Exists(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\ContoursMdbFileData.dll"))
             {
                 return;
@@ -939,14 +939,14 @@ namespace ObnoLin
                     {
                         foreach (var contour in contours)
                         {
-                            // Every old record is removed from the old store, and copied only if
-                            // no record with the same id is already in the new store, so running
-                            // this again adds no duplicates.
-                            contourDao.DeleteContour(contour);
+                            // Every old record is copied only if no record with the same id is
+                            // already in the new store, so running this again adds no duplicates,
+                            // and then removed from the old store.
                             if (!newContours.Any(a => a.Id == contour.Id))
                             {
                                 ContourDao.AddContour(contour);
                             }
+                            contourDao.DeleteContour(contour);
                         }
                     }
 
@@ -954,11 +954,11 @@ namespace ObnoLin
                     {
                         foreach (var folder in folders)
                         {
-                            contourDao.DeleteFolder(folder.Id);
                             if (!newFolders.Any(a => a.Id == folder.Id))
                             {
                                 ContourDao.AddFolder(folder);
                             }
+                            contourDao.DeleteFolder(folder.Id);
                         }
                     }
 
@@ -969,10 +969,11 @@ namespace ObnoLin
             catch (Exception ex)
             {
                 Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(ex.Message);
+                return;
             }
 
-            // The old file is deleted even if the migration above failed; those errors are only
-            // written to the command line.
+            // The old file is deleted only after the migration above succeeded; its errors are
+            // written to the command line and the migration runs again on the next start.
             try
             {
                 var filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\ContoursMdbFileData.dll";
@@ -1507,6 +1508,7 @@ namespace ObnoLin
             this.txtDescription.TabIndex = 52;
             this.txtDescription.KeyDown += new KeyEventHandler(this.TxtDescription_KeyDown);
             this.txtDescription.MouseLeave += new EventHandler(this.TxtDescription_Leave);
+            this.txtDescription.Leave += new EventHandler(this.TxtDescription_Leave);
             // 
             // btnUnused
             // 

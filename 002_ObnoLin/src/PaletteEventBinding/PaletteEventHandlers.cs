@@ -30,8 +30,10 @@ namespace PaletteEventBinding
 
         internal void SubscribeDocumentEvents()
         {
-            // Attaches to the current document only; each activation adds handlers again, so a
-            // document activated more than once gets duplicate subscriptions.
+            // Attaches to the current document only; handlers from an earlier activation are
+            // removed first, so a document activated more than once has each handler once.
+            Application.DocumentManager.CurrentDocument.ViewChanged -= OnViewChanged;
+            Application.DocumentManager.CurrentDocument.ImpliedSelectionChanged -= OnImpliedSelectionChanged;
             Application.DocumentManager.CurrentDocument.ViewChanged += OnViewChanged;
             Application.DocumentManager.CurrentDocument.ImpliedSelectionChanged += OnImpliedSelectionChanged;
         }

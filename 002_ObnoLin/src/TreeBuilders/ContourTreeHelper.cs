@@ -308,8 +308,8 @@ namespace TreeBuilders
             {
                 if (tree.SelectedNode?.Tag is Contour)
                 {
-                    // A selected root-level contour has a null Parent and throws here.
-                    tree.SelectedNode.Parent.Nodes.Add(node);
+                    // A selected root-level contour has a null Parent, so the node goes to the root.
+                    (tree.SelectedNode.Parent?.Nodes ?? tree.Nodes).Add(node);
                     return node;
                 }
                 if (tree.SelectedNode?.Tag is Folder)

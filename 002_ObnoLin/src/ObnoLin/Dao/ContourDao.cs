@@ -314,7 +314,7 @@ namespace ObnoLin.Dao
         {
             // The database file name is resolved against the add-in's own folder, so it moves with
             // the install.
-            _connectionString = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Gb2Local.mdf";
+            _connectionString = @"Data Source=(LocalDB)\MSSQLLocalDB;AttachDbFilename=" + Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Gb2Local.mdf;Integrated Security=True;Connect Timeout=30";
         }
         #endregion
     }

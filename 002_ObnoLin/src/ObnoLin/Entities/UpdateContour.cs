@@ -1,14 +1,11 @@
 namespace ObnoLin.Entities
 {
-    using System.Runtime.Serialization;
+    using Newtonsoft.Json;
 
     /// <summary>
     /// Payload for updating a contour. "public" is a C# keyword, so ispublic takes that wire name
-    /// through DataMember. Serializers that honour DataContract include only members marked
-    /// DataMember, so check the output before adding or renaming fields. The parent field holds the
-    /// folder or project of the contour.
+    /// through JsonProperty. The parent field holds the folder or project of the contour.
     /// </summary>
-    [DataContract]
     public class UpdateContour
     {
         // ID контура
@@ -33,7 +30,7 @@ namespace ObnoLin.Entities
         public bool editable { get; set; }
 
         // Сделать контур публичным
-        [DataMember(Name = "public")]
+        [JsonProperty("public")]
         public bool ispublic { get; set; }
 
         // Закрепить контур
