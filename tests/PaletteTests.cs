@@ -32,6 +32,25 @@ namespace Contours.Tests
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(All(n.Nodes)));
         }
 
+        /// <summary>A new top-level folder from the menu, with the name it is given.</summary>
+        private static TreeNode AddRootFolder(GbPalette palette)
+        {
+            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
+            Acad.Click(palette, "MniAddRootFolder_Click");
+            var folderNode = palette.tvContours.SelectedNode;
+            Acad.Run(() => folderNode.EndEdit(true));
+            return folderNode;
+        }
+
+        /// <summary>A new top-level contour from the menu, its polyline pick cancelled.</summary>
+        private static TreeNode AddTopContour(GbPalette palette)
+        {
+            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
+            Acad.Click(palette, "MniAddRootContour_Click");
+            Acad.Command(Acad.ObnoLinHost, string.Empty);
+            return palette.tvContours.SelectedNode;
+        }
+
         private static Contour Stored(int id) => new ContourMongoDao().GetContours().Single(c => c.Id == id);
 
         /// <summary>A new contour from the button, then its main and inner polylines picked through GBGETC24.</summary>
@@ -180,14 +199,8 @@ namespace Contours.Tests
         public void NewContour_BesideATopLevelContour_IsStoredAtTheTopAfterAFolderWasSelected()
         {
             var palette = ShowPalette();
-            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
-            Acad.Click(palette, "MniAddRootFolder_Click");
-            var folderNode = palette.tvContours.SelectedNode;
-            Acad.Run(() => folderNode.EndEdit(true));
-            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
-            Acad.Click(palette, "MniAddRootContour_Click");
-            Acad.Command(Acad.ObnoLinHost, string.Empty);
-            var topNode = palette.tvContours.SelectedNode;
+            var folderNode = AddRootFolder(palette);
+            var topNode = AddTopContour(palette);
 
             Acad.Run(() => palette.tvContours.SelectedNode = folderNode);
             Acad.Run(() => palette.tvContours.SelectedNode = topNode);
@@ -202,10 +215,7 @@ namespace Contours.Tests
         public void Description_IsSavedWhenTheFocusLeavesTheBox_BeforeAnotherNodeIsSelected()
         {
             var palette = ShowPalette();
-            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
-            Acad.Click(palette, "MniAddRootFolder_Click");
-            var folder = (Folder)palette.tvContours.SelectedNode.Tag;
-            Acad.Run(() => palette.tvContours.SelectedNode.EndEdit(true));
+            var folder = (Folder)AddRootFolder(palette).Tag;
             var box = Acad.Field<TextBox>(palette, "txtDescription");
 
             Acad.Run(() =>
@@ -246,14 +256,8 @@ namespace Contours.Tests
         public void DragAndDrop_MovesAContourIntoAFolderAndBackToTheTop()
         {
             var palette = ShowPalette();
-            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
-            Acad.Click(palette, "MniAddRootFolder_Click");
-            var folderNode = palette.tvContours.SelectedNode;
-            Acad.Run(() => folderNode.EndEdit(true));
-            Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
-            Acad.Click(palette, "MniAddRootContour_Click");
-            Acad.Command(Acad.ObnoLinHost, string.Empty);
-            var contourNode = palette.tvContours.SelectedNode;
+            var folderNode = AddRootFolder(palette);
+            var contourNode = AddTopContour(palette);
             var contour = (Contour)contourNode.Tag;
 
             Acad.Run(() => palette.tvContours.SelectedNode = folderNode);
