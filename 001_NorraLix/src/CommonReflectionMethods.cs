@@ -132,7 +132,7 @@ namespace NorraLix
                     null,
                     menuGroup,
                     new object[] { menuPath },
-                    CultureInfo.CurrentCulture); ;
+                    CultureInfo.CurrentCulture);
             }
             catch (Exception e)
             {

@@ -31,18 +31,18 @@ namespace NorraLix
                 };
 
                 PromptSelectionResult acSsPrompt;
-                object isWarningDisabled;
+                object tileMode;
                 do
                 {
                     acSsPrompt = acEditor.GetSelection(opts, selFilter);
-                    isWarningDisabled = GetSystemVariable(@"TILEMODE");
+                    tileMode = GetSystemVariable(@"TILEMODE");
                     // In single mode, continue goes to the loop condition, so the prompt repeats
                     // while it fails, is not cancelled and TILEMODE is 0.
                     if (selSingle) continue;
                     if (acSsPrompt.Status == PromptStatus.OK) break;
                     // In multiple mode a failed prompt returns null at once, without repeating.
                     return null;
-                } while (acSsPrompt.Status != PromptStatus.OK && acSsPrompt.Status != PromptStatus.Cancel && Convert.ToInt32(isWarningDisabled, new NumberFormatInfo()) == 0);
+                } while (acSsPrompt.Status != PromptStatus.OK && acSsPrompt.Status != PromptStatus.Cancel && Convert.ToInt32(tileMode, new NumberFormatInfo()) == 0);
 
                 if (acSsPrompt.Status != PromptStatus.OK) return null;
 

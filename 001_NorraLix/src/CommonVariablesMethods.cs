@@ -14,7 +14,7 @@ namespace NorraLix
             if (Version.Major + Version.Minor < 20)
                 return;
 
-            var pathsString = GetSystemVariable(@"TRUSTEDPATHS").ToString();
+            var pathsString = GetSystemVariable(CommonVariables.Trustedpaths).ToString();
             var paths = pathsString.Split(';');
             var hasPath = false;
             foreach (var item in paths)
@@ -29,7 +29,7 @@ namespace NorraLix
             // When the variable is empty, splitting gives one empty entry, so the path is written
             // alone and no leading ";" appears.
             var pathsValue = string.IsNullOrEmpty(paths[0]) ? path : string.Join(@";", paths) + @";" + path;
-            SetSystemVariable(@"TRUSTEDPATHS", pathsValue);
+            SetSystemVariable(CommonVariables.Trustedpaths, pathsValue);
         }
     }
 }
