@@ -3,11 +3,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using ObnoLin;
-using GC = NorraLix.CommonProperties;
-using CT = NorraLix.CommonTools;
-using GM = NorraLix.CommonMessages;
-using GR = NorraLix.CommonReflectionMethods;
-using CV = NorraLix.CommonVariablesMethods;
+using NorraLix;
 
 using System;
 using System.Linq;
@@ -27,34 +23,34 @@ namespace AlraRio2
         /// another instance of this class.
         /// </summary>
         private static MainForm _dialog;   //Статическая переменная, чтобы избежать появления нового окна при последующих вызовах GBC
-        private GR LorvarelContourCommon;
-        private CV AcadPathFinder;
+        private CommonReflectionMethods _reflectionMethods;
+        private CommonVariablesMethods _variablesMethods;
 
         public AlraRio()
         {
             _polylineType = typeof(Polyline);
-            LorvarelContourCommon = new GR();
-            AcadPathFinder         = new CV();
+            _reflectionMethods = new CommonReflectionMethods();
+            _variablesMethods = new CommonVariablesMethods();
         }
 
         public void Initialize()
         {
             try
             {
-                object groups     = LorvarelContourCommon.GetMenuGroups();
+                object groups     = _reflectionMethods.GetMenuGroups();
                 // The menu is loaded below only when this menu group is not already present, so
                 // starting again does not load it twice.
-                var menuGroupOnly = LorvarelContourCommon.HasToolbarMenu(GC.ApplicationAlraRioMenuName, groups);
-                LorvarelContourCommon.PathAddToSupportPath(GC.ApplicationPath);
+                var hasToolbarMenu = _reflectionMethods.HasToolbarMenu(CommonProperties.ApplicationAlraRioMenuName, groups);
+                _reflectionMethods.PathAddToSupportPath(CommonProperties.ApplicationPath);
 
-                AcadPathFinder.SetTrustedPath(GC.ApplicationPath);
+                _variablesMethods.SetTrustedPath(CommonProperties.ApplicationPath);
 
-                if(!menuGroupOnly)
-                    LorvarelContourCommon.LoadMenuGroup(groups, GC.ApplicationAlraRioMenuFullPath);
+                if(!hasToolbarMenu)
+                    _reflectionMethods.LoadMenuGroup(groups, CommonProperties.ApplicationAlraRioMenuFullPath);
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, GM.Lorvarel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(ex.Message, CommonMessages.Lorvarel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
@@ -86,7 +82,7 @@ namespace AlraRio2
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Не могу создать окно.\n" + ex.Message, GM.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("Не могу создать окно.\n" + ex.Message, CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -107,8 +103,8 @@ namespace AlraRio2
                 var doc            = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 Database db         = doc.Database;
                 Editor editor       = doc.Editor;
-                var curSel         = _dialog.SingleSel ? CT.ReturnSelectedObjects(editor, NorraLix.CommonDXF.DxfPolyline, "Выберите базовую объект на чертеже:", true) 
-                                                       : CT.ReturnSelectedObjects(editor, NorraLix.CommonDXF.DxfPolyline, "Выберите базовую объект на чертеже:", false);
+                var curSel         = _dialog.SingleSel ? CommonTools.ReturnSelectedObjects(editor, CommonDXF.DxfPolyline, "Выберите базовую объект на чертеже:", true) 
+                                                       : CommonTools.ReturnSelectedObjects(editor, CommonDXF.DxfPolyline, "Выберите базовую объект на чертеже:", false);
                 if(curSel == null)
                 {
                     _dialog.Show();
@@ -137,7 +133,7 @@ namespace AlraRio2
                                 var curObjectId = ent.ObjectId;
                                 // The main polyline is never added as a helper; with no main line
                                 // chosen, every new pick is added.
-                                if (!mainObjectId.HasValue || !mainObjectId.HasValue || mainObjectId.GetValueOrDefault() != curObjectId)
+                                if (!mainObjectId.HasValue || mainObjectId.GetValueOrDefault() != curObjectId)
                                     _dialog.InLines.Add(ent);
                             }
                         }
@@ -162,7 +158,7 @@ namespace AlraRio2
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Ошибка!\n" + ex.Message, GM.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show("Ошибка!\n" + ex.Message, CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             // The window is shown again after an error too, but this call lies outside the try
             // block, so it can still throw.
