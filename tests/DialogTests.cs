@@ -23,11 +23,11 @@ namespace Contours.Tests
             var dialog = OpenDialog();
             Acad.Run(() => dialog.chkdefCol.Checked = false);
 
-            Acad.Click(dialog, "Button2Click");
+            Acad.Click(dialog, "BtnSelectContourClick");
             Acad.Command(Acad.AlraRioHost, main);
-            Acad.Click(dialog, "Button1Click");
+            Acad.Click(dialog, "BtnEnclosedContoursClick");
             Acad.Command(Acad.AlraRioHost, $"{inner} {main}");
-            Acad.Click(dialog, "Button1Click");
+            Acad.Click(dialog, "BtnEnclosedContoursClick");
             Acad.Command(Acad.AlraRioHost, inner);
 
             Assert.Equal(main, dialog.MainLine.Handle.ToString());

@@ -149,13 +149,13 @@ namespace Contours.Tests
             Acad.Run(() => Acad.AlraRioHost.Run("GBC"));
             var dialog = Acad.Field<alra::AlraRio2.MainForm>(null, typeof(alra::AlraRio2.AlraRio), "_dialog");
             Acad.Click(dialog, "btnClear_Click");
-            Acad.Click(dialog, "Button2Click");
+            Acad.Click(dialog, "BtnSelectContourClick");
             Acad.Command(Acad.AlraRioHost, main.ToString());
 
-            Acad.Click(dialog, "ButtonExecuteConnectClick");
+            Acad.Click(dialog, "BtnConnectClick");
 
-            var link = Acad.Run(() => dialog.lnkTelemeter.Text);
-            Assert.True(Acad.Run(() => dialog.lnkTelemeter.Visible));
+            var link = Acad.Run(() => dialog.lnkContour.Text);
+            Assert.True(Acad.Run(() => dialog.lnkContour.Visible));
             var id = link.Substring(link.LastIndexOf('=') + 1);
             var stored = new HttpClient().GetStringAsync("http://127.0.0.1:8766/api/contours/" + id).Result;
             var datum = Newtonsoft.Json.JsonConvert.DeserializeObject<ExternalContour>(stored).Data.Single();

@@ -76,7 +76,7 @@ namespace AlraRio2
         /// Hides the dialog and starts the selection command for one outline. The two escape
         /// characters cancel any command that is running first.
         /// </summary>
-        private void Button2Click(object sender, EventArgs e)
+        private void BtnSelectContourClick(object sender, EventArgs e)
         {
             Hide();
             SingleSel = true;
@@ -87,7 +87,7 @@ namespace AlraRio2
         /// Inner lines only make sense inside an outline, so the outer contour has to be chosen
         /// first.
         /// </summary>
-        private void Button1Click(object sender, EventArgs e)
+        private void BtnEnclosedContoursClick(object sender, EventArgs e)
         {
             if (MainLine == null)
             {
@@ -128,7 +128,7 @@ namespace AlraRio2
             return r + g + b;
         }
 
-        private void ButtonExecuteConnectClick(object sender, EventArgs e)
+        private void BtnConnectClick(object sender, EventArgs e)
         {
             if (MainLine == null)
             {
@@ -153,8 +153,7 @@ namespace AlraRio2
                     nTotalVerts++;
                 }
                 res = res.TrimEnd(',');
-                string col;
-                col = GetStringFromColor(btnColor.BackColor);
+                string col = GetStringFromColor(btnColor.BackColor);
                 string enc;
                 // ENCLOSED is TRUE only when the polyline is flagged closed and its start and end
                 // points are equal.
@@ -186,7 +185,7 @@ namespace AlraRio2
                     MessageBox.Show(@"Server Error: Service vertices limit exceed.", CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Warning);//Service Vertices Limit Exceed.
                     return;
                 }
-                Execute.Enabled = false;
+                btnConnect.Enabled = false;
                 string[] sentarr =
                 {
                     string.Format(Localization.CommGeobridgeGbtmPluginVersion, Assembly.GetExecutingAssembly().GetName().Version),
@@ -211,10 +210,8 @@ namespace AlraRio2
                 // middle is kept as the map id; a reply shorter than four characters makes
                 // Substring throw, which the catch below reports.
                 recv = recv.Substring(2, recv.Length - 4);
-                string res2;
-                res2 = @"https://contours-portal.example/contours/view.aspx?id=" + recv;
-                lnkTelemeter.Text = res2;
-                lnkTelemeter.Visible = true;
+                lnkContour.Text = @"https://contours-portal.example/contours/view.aspx?id=" + recv;
+                lnkContour.Visible = true;
                 ResetAfterExecution();
             }
             catch (Exception ex)
@@ -225,7 +222,7 @@ namespace AlraRio2
             {
                 // This runs on every path, including the early returns, so the button is always
                 // enabled again.
-                Execute.Enabled = true;
+                btnConnect.Enabled = true;
             }
         }
 
@@ -315,9 +312,9 @@ namespace AlraRio2
             Hide();
         }
 
-        private void lnkTelemeter_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void lnkContour_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            System.Diagnostics.Process.Start(lnkTelemeter.Text);
+            System.Diagnostics.Process.Start(lnkContour.Text);
         }
 
         private void btnClear_Click(object sender, EventArgs e)
