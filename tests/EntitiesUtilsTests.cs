@@ -29,7 +29,7 @@ namespace Contours.Tests
         public void ParseContourType_ClosedIsOne_AnythingElseTwo()
         {
             Assert.Equal(1, _utils.ParseContourType(ObnoLin.GlobalConstants.NatureContourType));
-            Assert.Equal(2, _utils.ParseContourType(ObnoLin.GlobalConstants.VilLageBoundaryContourType));
+            Assert.Equal(2, _utils.ParseContourType(ObnoLin.GlobalConstants.VillageBoundaryContourType));
             Assert.Equal(2, _utils.ParseContourType("Closed"));
             Assert.Equal(2, _utils.ParseContourType(null));
         }

@@ -59,7 +59,7 @@ namespace Contours.Tests
             main = Acad.Pline("0,0 10,0 10,10 0,10 CLOSE COLOR 255,0,0").ToString();
             inner = Acad.Pline("2,2 4.5,2 4.5,4").ToString();
             Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
-            Acad.Click(palette, "AddContour");
+            Acad.Click(palette, "BtnAddContour_Click");
             Acad.Command(Acad.ObnoLinHost, main);
             var contour = palette.SelectedContour;
             Acad.Click(palette, "BtnSelectMultiple_Click");
@@ -114,7 +114,7 @@ namespace Contours.Tests
             Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("TILEMODE", (short)0);
             try
             {
-                Acad.Click(palette, "AddContour");
+                Acad.Click(palette, "BtnAddContour_Click");
                 Acad.Command(Acad.ObnoLinHost, string.Empty, main);
             }
             finally
@@ -133,7 +133,7 @@ namespace Contours.Tests
             var before = Acad.Run(() => Acad.ModelSpace().Count);
 
             Acad.Run(() => palette.tvContours.SelectedNode = NodeOf(palette, t => t == contour));
-            Acad.Click(palette, "RbtClip_Click");
+            Acad.Click(palette, "BtnClip_Click");
             Acad.Command(Acad.ObnoLinHost);
 
             var added = Acad.Run(() => Acad.ModelSpace().Skip(before).ToList());
@@ -155,7 +155,7 @@ namespace Contours.Tests
             Assert.Equal((5.0, 5.0, 10.0), (view.CenterPoint.X, view.CenterPoint.Y, view.Width));
             Assert.Equal(2, TransientManager.CurrentTransientManager.Transients.Count);
 
-            Acad.Click(palette, "MainDialog_Window_KeyDown", new KeyEventArgs(Keys.Escape));
+            Acad.Click(palette, "TvContours_KeyDown", new KeyEventArgs(Keys.Escape));
             Assert.Empty(TransientManager.CurrentTransientManager.Transients);
             Assert.Null(palette.SelectedContour);
         }
@@ -188,7 +188,7 @@ namespace Contours.Tests
             Assert.Equal("About it", storedRoot.Description);
 
             Acad.Answer("Yes");
-            Acad.Click(palette, "mniEditPasteInsertAddFolder_Click");
+            Acad.Click(palette, "MniDeleteFolder_Click");
 
             Assert.DoesNotContain(dao.GetFolders(), f => f.Id == root.Id || f.Id == sub.Id);
             Assert.DoesNotContain(dao.GetContours(), c => c.Id == contour.Id);
@@ -204,7 +204,7 @@ namespace Contours.Tests
 
             Acad.Run(() => palette.tvContours.SelectedNode = folderNode);
             Acad.Run(() => palette.tvContours.SelectedNode = topNode);
-            Acad.Click(palette, "AddContour");
+            Acad.Click(palette, "BtnAddContour_Click");
             Acad.Command(Acad.ObnoLinHost, string.Empty);
 
             Assert.Null(palette.tvContours.SelectedNode.Parent);
@@ -236,7 +236,7 @@ namespace Contours.Tests
             var contour = NewContourWithPolylines(palette, out _, out _);
             Acad.Run(() => palette.tvContours.SelectedNode = NodeOf(palette, t => t == contour));
 
-            Acad.Click(palette, "MniTypeVillage_Click");
+            Acad.Click(palette, "MniChangeType_Click");
             Assert.Equal(2, Stored(contour.Id).ContourType);
 
             Acad.Answer("Yes");
@@ -278,11 +278,11 @@ namespace Contours.Tests
         {
             var palette = ShowPalette();
 
-            Acad.Run(() => Acad.Field<CheckBox>(palette, "chk3DModel").Checked = !Settings.Default.ContourColorByObject);
+            Acad.Run(() => Acad.Field<CheckBox>(palette, "chkColorByObject").Checked = !Settings.Default.ContourColorByObject);
             Acad.Run(() => Acad.Field<CheckBox>(palette, "chkAddDate").Checked = true);
             Acad.Run(() => Acad.Field<CheckBox>(palette, "chkTransient").Checked = false);
 
-            Assert.Equal(Acad.Field<CheckBox>(palette, "chk3DModel").Checked, Settings.Default.ContourColorByObject);
+            Assert.Equal(Acad.Field<CheckBox>(palette, "chkColorByObject").Checked, Settings.Default.ContourColorByObject);
             Assert.True(Settings.Default.AddDateToContourName);
             Assert.False(Settings.Default.TransientLight);
             Acad.Run(() => Acad.Field<CheckBox>(palette, "chkAddDate").Checked = false);

@@ -39,7 +39,7 @@ namespace Contours.Tests
             var main = Acad.Pline("0,0 10.5,0 10.5,10 0,10 CLOSE");
             var inner = Acad.Pline("2,2 4.25,2 4.25,4");
             Acad.Run(() => palette.tvContours.SelectedNode = palette.tvContours.Nodes[0]);
-            Acad.Click(palette, "AddContour");
+            Acad.Click(palette, "BtnAddContour_Click");
             Acad.Command(Acad.ObnoLinHost, main.ToString());
             contour = palette.SelectedContour;
             Acad.Click(palette, "BtnSelectMultiple_Click");

@@ -50,9 +50,9 @@ namespace ObnoLin
         private Splitter splitter;
         private SplitContainer splitContainer;
         private Button btnUnused;
-        private Panel pnlCredits;
-        private CheckBox chk3DModel;
-        private Button tvCredits;
+        private Panel pnlSettings;
+        private CheckBox chkColorByObject;
+        private Button btnUserColor;
         private CheckBox chkTransient;
         private CheckBox chkAddDate;
 
@@ -160,7 +160,7 @@ namespace ObnoLin
                 var contourType = string.Empty;
 
                 if (SelectedContour.ContourType == 2)
-                    contourType = GlobalConstants.VilLageBoundaryContourType;
+                    contourType = GlobalConstants.VillageBoundaryContourType;
                 else
                     contourType = GlobalConstants.NatureContourType;
 
@@ -242,7 +242,7 @@ namespace ObnoLin
             return ColorTranslator.ToHtml(color);
         }
 
-        private void LnkLocation_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void ExternalLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             try
             {
@@ -257,7 +257,7 @@ namespace ObnoLin
 
         private void TvContours_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            pnlCredits.Visible = false;
+            pnlSettings.Visible = false;
             tvContours.LabelEdit = true;
             txtDescription.Enabled = true;
             // A node's Tag decides what it is: a Contour, a Folder, or null for the root
@@ -287,7 +287,7 @@ namespace ObnoLin
             txtDescription.Enabled = false;
             tvContours.LabelEdit = false;
             externalLinkLabel.Visible = false;
-            pnlCredits.Visible = true;
+            pnlSettings.Visible = true;
         }
 
         private void ShowSelectedFolder()
@@ -355,7 +355,7 @@ namespace ObnoLin
             ContourDao.UpdateContourTitle(selectedContour);
         }
 
-        private void AddContour(object sender, EventArgs e)
+        private void BtnAddContour_Click(object sender, EventArgs e)
         {
             AddContourAndSelect();
         }
@@ -407,7 +407,7 @@ namespace ObnoLin
             ContourDao.UpdateContourColor(selectedContour);
         }
 
-        private void TreeView1_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+        private void TvContours_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             tvContours.SelectedNode = e.Node;
         }
@@ -445,7 +445,7 @@ namespace ObnoLin
             ContourDao.UpdateContourDescription(selectedContour);
         }
 
-        private void RbtClip_Click(object sender, EventArgs e)
+        private void BtnClip_Click(object sender, EventArgs e)
         {
             InsertContour();
         }
@@ -565,7 +565,7 @@ namespace ObnoLin
             return 0;
         }
         
-        private void MniEditPasteInsertAddcontourSimple_Click(object sender, EventArgs e)
+        private void MniAddFolder_Click(object sender, EventArgs e)
         {
             AddFolder();
         }
@@ -638,7 +638,7 @@ namespace ObnoLin
             }
         }
         
-        private void mniEditPasteInsertAddFolder_Click(object sender, EventArgs e)
+        private void MniDeleteFolder_Click(object sender, EventArgs e)
         {
             DeleteFolder();
         }
@@ -678,7 +678,7 @@ namespace ObnoLin
             tvContours.Nodes.Remove(tvContours.SelectedNode);
         }
 
-        private void MniTypeVillage_Click(object sender, EventArgs e)
+        private void MniChangeType_Click(object sender, EventArgs e)
         {
             ToggleContourType();
         }
@@ -812,7 +812,7 @@ namespace ObnoLin
             // CONTEXT MENU - CONTOUR
 
             var addFolderContextMenuItem = new ToolStripMenuItem(Resources.GbPalette_Loaded_Create_new_folder, imageList.Images["Folder"]);
-            addFolderContextMenuItem.Click += MniEditPasteInsertAddcontourSimple_Click;
+            addFolderContextMenuItem.Click += MniAddFolder_Click;
 
             var separator = new ToolStripSeparator();
 
@@ -831,7 +831,7 @@ namespace ObnoLin
             changeColorContextMenuItem.Click += MniChangeColor_Click;
 
             var changeTypeContextMenuItem = new ToolStripMenuItem(Resources.GbPalette_Loaded_Change_Typ);
-            changeTypeContextMenuItem.Click += MniTypeVillage_Click;
+            changeTypeContextMenuItem.Click += MniChangeType_Click;
 
             var separator2 = new ToolStripSeparator();
 
@@ -861,7 +861,7 @@ namespace ObnoLin
             addNewSubFolderContextMenuItem.Click += MniAddSubFolder_Click;
 
             var deleteFolderContextMenuItem = new ToolStripMenuItem(Resources.GbPalette_Loaded_Delete_Folder, imageList.Images["Delete"]);
-            deleteFolderContextMenuItem.Click += mniEditPasteInsertAddFolder_Click;
+            deleteFolderContextMenuItem.Click += MniDeleteFolder_Click;
 
             var separator3 = new ToolStripSeparator();
 
@@ -907,13 +907,13 @@ namespace ObnoLin
 
             tvContours.ContextMenuStrip = addFolderContextMenu;
 
-            this.chk3DModel.Checked = Settings.Default.ContourColorByObject;
+            this.chkColorByObject.Checked = Settings.Default.ContourColorByObject;
             chkTransient.Checked = Settings.Default.TransientLight;
-            tvCredits.ForeColor = Settings.Default.UserColor;
+            btnUserColor.ForeColor = Settings.Default.UserColor;
             this.chkAddDate.Checked = Settings.Default.AddDateToContourName;
             
-            this.pnlCredits.Visible = true;
-            this.pnlCredits.BringToFront();
+            this.pnlSettings.Visible = true;
+            this.pnlSettings.BringToFront();
         }
 
         private void UpdateContours()
@@ -1239,9 +1239,9 @@ namespace ObnoLin
             }
         }
         
-        private void chk3DModel_CheckedChanged(object sender, EventArgs e)
+        private void ChkColorByObject_CheckedChanged(object sender, EventArgs e)
         {
-            Settings.Default.ContourColorByObject = chk3DModel.Checked;
+            Settings.Default.ContourColorByObject = chkColorByObject.Checked;
             Settings.Default.Save();
         }
 
@@ -1256,7 +1256,7 @@ namespace ObnoLin
             Settings.Default.UserColor = ColorDialog.Color;
             Settings.Default.Save();
 
-            tvCredits.ForeColor = Settings.Default.UserColor;
+            btnUserColor.ForeColor = Settings.Default.UserColor;
         }
 
         private void TvContours_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
@@ -1281,7 +1281,7 @@ namespace ObnoLin
                 TransientHighlighter.ClearTransients(true);
         }
 
-        private void MainDialog_Window_KeyDown(object sender, KeyEventArgs e)
+        private void TvContours_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {
@@ -1333,18 +1333,18 @@ namespace ObnoLin
             this.txtDescription = new TextBox();
             this.toolTip = new ToolTip(this.components);
             this.btnUnused = new Button();
-            this.tvCredits = new Button();
+            this.btnUserColor = new Button();
             this.splitter = new Splitter();
             this.splitContainer = new SplitContainer();
-            this.pnlCredits = new Panel();
+            this.pnlSettings = new Panel();
             this.chkTransient = new CheckBox();
-            this.chk3DModel = new CheckBox();
+            this.chkColorByObject = new CheckBox();
             this.chkAddDate = new CheckBox();
             ((ISupportInitialize)this.splitContainer).BeginInit();
             this.splitContainer.Panel1.SuspendLayout();
             this.splitContainer.Panel2.SuspendLayout();
             this.splitContainer.SuspendLayout();
-            this.pnlCredits.SuspendLayout();
+            this.pnlSettings.SuspendLayout();
             this.SuspendLayout();
             // 
             // btnSelectSingle
@@ -1406,12 +1406,12 @@ namespace ObnoLin
             this.tvContours.AfterLabelEdit += new NodeLabelEditEventHandler(this.tvContours_AfterLabelEdit);
             this.tvContours.ItemDrag += new ItemDragEventHandler(this.tvContours_ItemDrag);
             this.tvContours.AfterSelect += new TreeViewEventHandler(this.TvContours_AfterSelect);
-            this.tvContours.NodeMouseClick += new TreeNodeMouseClickEventHandler(this.TreeView1_NodeMouseClick);
+            this.tvContours.NodeMouseClick += new TreeNodeMouseClickEventHandler(this.TvContours_NodeMouseClick);
             this.tvContours.NodeMouseDoubleClick += new TreeNodeMouseClickEventHandler(this.TvContours_NodeMouseDoubleClick);
             this.tvContours.DragDrop += new DragEventHandler(this.tvContours_DragDrop);
             this.tvContours.DragEnter += new DragEventHandler(this.tvContours_DragEnter);
             this.tvContours.DragOver += new DragEventHandler(this.tvContours_DragOver);
-            this.tvContours.KeyDown += new KeyEventHandler(this.MainDialog_Window_KeyDown);
+            this.tvContours.KeyDown += new KeyEventHandler(this.TvContours_KeyDown);
             // 
             // btnConnect
             // 
@@ -1452,7 +1452,7 @@ namespace ObnoLin
             this.externalLinkLabel.TabStop = true;
             this.externalLinkLabel.Text = "link";
             this.externalLinkLabel.Visible = false;
-            this.externalLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.LnkLocation_LinkClicked);
+            this.externalLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.ExternalLinkLabel_LinkClicked);
             // 
             // btnAddContour
             // 
@@ -1465,7 +1465,7 @@ namespace ObnoLin
             this.btnAddContour.TabIndex = 46;
             this.toolTip.SetToolTip(this.btnAddContour, "Neue Contour");
             this.btnAddContour.UseVisualStyleBackColor = true;
-            this.btnAddContour.Click += new EventHandler(this.AddContour);
+            this.btnAddContour.Click += new EventHandler(this.BtnAddContour_Click);
             // 
             // btnLoad
             // 
@@ -1491,7 +1491,7 @@ namespace ObnoLin
             this.btnClip.TabIndex = 49;
             this.toolTip.SetToolTip(this.btnClip, "Contour einfügen");
             this.btnClip.UseVisualStyleBackColor = true;
-            this.btnClip.Click += new EventHandler(this.RbtClip_Click);
+            this.btnClip.Click += new EventHandler(this.BtnClip_Click);
             // 
             // txtDescription
             // 
@@ -1523,19 +1523,19 @@ namespace ObnoLin
             this.btnUnused.UseVisualStyleBackColor = true;
             this.btnUnused.Visible = false;
             // 
-            // tvCredits
+            // btnUserColor
             // 
-            this.tvCredits.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            this.tvCredits.ImageKey = "UserColor";
-            this.tvCredits.ImageList = this.imageList;
-            this.tvCredits.Location = new Point(5, 28);
-            this.tvCredits.Name = "tvCredits";
-            this.tvCredits.Size = new Size(321, 24);
-            this.tvCredits.TabIndex = 51;
-            this.tvCredits.Text = "Benutzerfarbe";
-            this.toolTip.SetToolTip(this.tvCredits, "Benutzerfarbe wählen");
-            this.tvCredits.UseVisualStyleBackColor = true;
-            this.tvCredits.Click += new EventHandler(this.btnUserColor_Click);
+            this.btnUserColor.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.btnUserColor.ImageKey = "UserColor";
+            this.btnUserColor.ImageList = this.imageList;
+            this.btnUserColor.Location = new Point(5, 28);
+            this.btnUserColor.Name = "btnUserColor";
+            this.btnUserColor.Size = new Size(321, 24);
+            this.btnUserColor.TabIndex = 51;
+            this.btnUserColor.Text = "Benutzerfarbe";
+            this.toolTip.SetToolTip(this.btnUserColor, "Benutzerfarbe wählen");
+            this.btnUserColor.UseVisualStyleBackColor = true;
+            this.btnUserColor.Click += new EventHandler(this.btnUserColor_Click);
             // 
             // splitter
             // 
@@ -1561,25 +1561,25 @@ namespace ObnoLin
             // 
             // splitContainer.Panel2
             // 
-            this.splitContainer.Panel2.Controls.Add(this.pnlCredits);
+            this.splitContainer.Panel2.Controls.Add(this.pnlSettings);
             this.splitContainer.Panel2.Controls.Add(this.externalLinkLabel);
             this.splitContainer.Panel2.Controls.Add(this.txtDescription);
             this.splitContainer.Size = new Size(331, 459);
             this.splitContainer.SplitterDistance = 309;
             this.splitContainer.TabIndex = 54;
             // 
-            // pnlCredits
+            // pnlSettings
             // 
-            this.pnlCredits.AutoSize = true;
-            this.pnlCredits.Controls.Add(this.chkAddDate);
-            this.pnlCredits.Controls.Add(this.chkTransient);
-            this.pnlCredits.Controls.Add(this.tvCredits);
-            this.pnlCredits.Controls.Add(this.chk3DModel);
-            this.pnlCredits.Dock = DockStyle.Fill;
-            this.pnlCredits.Location = new Point(0, 0);
-            this.pnlCredits.Name = "pnlCredits";
-            this.pnlCredits.Size = new Size(329, 144);
-            this.pnlCredits.TabIndex = 53;
+            this.pnlSettings.AutoSize = true;
+            this.pnlSettings.Controls.Add(this.chkAddDate);
+            this.pnlSettings.Controls.Add(this.chkTransient);
+            this.pnlSettings.Controls.Add(this.btnUserColor);
+            this.pnlSettings.Controls.Add(this.chkColorByObject);
+            this.pnlSettings.Dock = DockStyle.Fill;
+            this.pnlSettings.Location = new Point(0, 0);
+            this.pnlSettings.Name = "pnlSettings";
+            this.pnlSettings.Size = new Size(329, 144);
+            this.pnlSettings.TabIndex = 53;
             // 
             // chkTransient
             // 
@@ -1592,16 +1592,16 @@ namespace ObnoLin
             this.chkTransient.UseVisualStyleBackColor = true;
             this.chkTransient.CheckedChanged += new EventHandler(this.ChkTransient_CheckedChanged);
             // 
-            // chk3DModel
+            // chkColorByObject
             // 
-            this.chk3DModel.AutoSize = true;
-            this.chk3DModel.Location = new Point(9, 5);
-            this.chk3DModel.Name = "chk3DModel";
-            this.chk3DModel.Size = new Size(153, 17);
-            this.chk3DModel.TabIndex = 0;
-            this.chk3DModel.Text = "Farbe nach Objekt";
-            this.chk3DModel.UseVisualStyleBackColor = true;
-            this.chk3DModel.CheckedChanged += new EventHandler(this.chk3DModel_CheckedChanged);
+            this.chkColorByObject.AutoSize = true;
+            this.chkColorByObject.Location = new Point(9, 5);
+            this.chkColorByObject.Name = "chkColorByObject";
+            this.chkColorByObject.Size = new Size(153, 17);
+            this.chkColorByObject.TabIndex = 0;
+            this.chkColorByObject.Text = "Farbe nach Objekt";
+            this.chkColorByObject.UseVisualStyleBackColor = true;
+            this.chkColorByObject.CheckedChanged += new EventHandler(this.ChkColorByObject_CheckedChanged);
             // 
             // chkAddDate
             // 
@@ -1636,8 +1636,8 @@ namespace ObnoLin
             this.splitContainer.Panel2.PerformLayout();
             ((ISupportInitialize)this.splitContainer).EndInit();
             this.splitContainer.ResumeLayout(false);
-            this.pnlCredits.ResumeLayout(false);
-            this.pnlCredits.PerformLayout();
+            this.pnlSettings.ResumeLayout(false);
+            this.pnlSettings.PerformLayout();
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -7,7 +7,7 @@ namespace ObnoLin
     {
         /// <summary>Closed outline; EntitiesUtils.ParseContourType reads it as type 1.</summary>
         public const string NatureContourType = "closed";
-        public const string VilLageBoundaryContourType = "open";
+        public const string VillageBoundaryContourType = "open";
         public const string ColorParameter = "Farbe";
         /// <summary>The query parameter of a contour's link, followed by its external id.</summary>
         public const string IdParameter = "id=";
