@@ -195,7 +195,7 @@ namespace ObnoLin
                 //remove JSON string
                 result = result.Substring(2, result.Length - 4);
 
-                var webIcId = $"https://maps.example/contours/{result}";
+                var contourUrl = $"https://maps.example/contours/{result}";
 
                 externalLinkLabel.Text = $@"{GlobalConstants.WebsiteBaseUrl}{result}";
                 externalLinkLabel.Visible = true;
@@ -214,22 +214,18 @@ namespace ObnoLin
                 // command line instead, so the user still gets it.
                 try
                 {
-                    Process.Start(webIcId);
+                    Process.Start(contourUrl);
                 }
                 catch (Exception e)
                 {
-                    Clipboard.SetText(webIcId, TextDataFormat.Text);
-                    Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage($"{e.Message} gespeichert in Zwischenablage; {webIcId}");
+                    Clipboard.SetText(contourUrl, TextDataFormat.Text);
+                    Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage($"{e.Message} gespeichert in Zwischenablage; {contourUrl}");
                 }
-                
-
-                return;
             }
             catch (Exception e)
             {
                 MessageBox.Show($"Exception: {e.Message}", CommonMessages.LorvarelContours, MessageBoxButtons.OK,
                     MessageBoxIcon.Warning);
-                return;
             }
             finally
             {
@@ -506,11 +502,11 @@ namespace ObnoLin
                 return;
             }
 
-            var firstOrDefault = externalContour.Data.FirstOrDefault();
-            var firstOrDefault1 = firstOrDefault?.Points?.FirstOrDefault()?.X;
+            var firstDatum = externalContour.Data.FirstOrDefault();
+            var firstX = firstDatum?.Points?.FirstOrDefault()?.X;
             // Only the first datum and its first point are checked; a contour is created only if
             // that point has an X value.
-            if (!firstOrDefault1.HasValue)
+            if (!firstX.HasValue)
             {
                 MessageBox.Show("Keine Koordinaten gefunden!", CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
@@ -542,7 +538,6 @@ namespace ObnoLin
             var treeNode = ContourTreeHelper.AddContour(tvContours, contour, _contourContextMenu);
 
             tvContours.SelectedNode = treeNode;
-            return;
         }
 
         private int GetFolderId(TreeNode node)
@@ -605,7 +600,7 @@ namespace ObnoLin
         /// Collects the ids of this folder and of every folder below it. isChild is passed along
         /// but never read.
         /// </summary>
-        private void DeleteSubContours(List<int> ids, bool isChild, TreeNode node)
+        private void CollectFolderIds(List<int> ids, bool isChild, TreeNode node)
         {
             var folder = node.Tag as Folder;
             if (folder == null)
@@ -629,7 +624,7 @@ namespace ObnoLin
 
                 if (subNode.Nodes.Count > 0)
                 {
-                    DeleteSubContours(ids, isChild, subNode);
+                    CollectFolderIds(ids, isChild, subNode);
                 }
                 else
                 {
@@ -656,13 +651,13 @@ namespace ObnoLin
                 return;
             }
             
-            // Contour child nodes are skipped by DeleteSubContours, since only folder ids are
+            // Contour child nodes are skipped by CollectFolderIds, since only folder ids are
             // needed: each id removes its contours and then the folder itself.
             var isChild = tvContours.SelectedNode.Nodes?.Count > 0;
             var ids = new List<int> { selectedFolder.Id };
             foreach (TreeNode item in tvContours.SelectedNode.Nodes)
             {
-                DeleteSubContours(ids, isChild, item);
+                CollectFolderIds(ids, isChild, item);
             }
 
             // Contours are removed before their folder so none is left pointing at a missing
@@ -725,8 +720,8 @@ namespace ObnoLin
             if (MessageBox.Show(Resource1.GbPalette_DTzkowY4Gl_All_Inner_Coordinates_wil_you_delete_this_, CommonMessages.LorvarelContours, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
                 return;
             
-            var singlePlolyline = selectedContour.Coordinates.Split('|').First();
-            selectedContour.Coordinates = singlePlolyline;
+            var mainPolyline = selectedContour.Coordinates.Split('|').First();
+            selectedContour.Coordinates = mainPolyline;
             ContourDao.UpdateContour(selectedContour);
         }
         
@@ -816,11 +811,11 @@ namespace ObnoLin
 
             var separator = new ToolStripSeparator();
 
-            var deleteSiteNodeContextMenuItem = new ToolStripMenuItem(Resources.GbPalette_Loaded_Delete, imageList.Images["Delete"]);
-            deleteSiteNodeContextMenuItem.Click += MniEditDelete_Click;
+            var deleteContourContextMenuItem = new ToolStripMenuItem(Resources.GbPalette_Loaded_Delete, imageList.Images["Delete"]);
+            deleteContourContextMenuItem.Click += MniEditDelete_Click;
 
-            var deleteCoordinatesSiteNodeContextMenuItem = new ToolStripMenuItem(Resources.GbPalette_Loaded_Delete_inner_coordinates);
-            deleteCoordinatesSiteNodeContextMenuItem.Click += MniDeleteCoordinates_Click;
+            var deleteCoordinatesContextMenuItem = new ToolStripMenuItem(Resources.GbPalette_Loaded_Delete_inner_coordinates);
+            deleteCoordinatesContextMenuItem.Click += MniDeleteCoordinates_Click;
 
             var separator1 = new ToolStripSeparator();
 
@@ -844,8 +839,8 @@ namespace ObnoLin
                 {
                     addFolderContextMenuItem,
                     separator,
-                    deleteSiteNodeContextMenuItem,
-                    deleteCoordinatesSiteNodeContextMenuItem,
+                    deleteContourContextMenuItem,
+                    deleteCoordinatesContextMenuItem,
                     separator1,
                     addNewContourContextMenuItem,
                     changeColorContextMenuItem,
@@ -1088,7 +1083,7 @@ namespace ObnoLin
                     return;
                 }
 
-                MniMoveNode(targetNode, dropNode);
+                MoveNode(targetNode, dropNode);
                 var contour = dropNode.Tag as Contour;
                 var folder = targetNode.Tag as Folder;
                 contour.FolderId = folder.Id;
@@ -1153,7 +1148,7 @@ namespace ObnoLin
                     return;
                 }
 
-                MniMoveNode(targetNode, dropNode);
+                MoveNode(targetNode, dropNode);
                 var folder = dropNode.Tag as Folder;
                 var parentFolder = targetNode.Tag as Folder;
                 folder.ParentId = parentFolder.Id;
@@ -1162,7 +1157,7 @@ namespace ObnoLin
             }
         }
 
-        private static void MniMoveNode(TreeNode treeNode, TreeNode dropNode)
+        private static void MoveNode(TreeNode treeNode, TreeNode dropNode)
         {
             dropNode.Remove();
             treeNode.Nodes.Add(dropNode);
