@@ -87,7 +87,7 @@ namespace ObnoLin
 
             SelectedContour.SplitPolylines();
             if (SelectedContour.MainLine != null)
-                if (MessageBox.Show(Resource1.GbPalette_MniMuTbug_jw35_UpdatePlines, CommonMessages.LorvarelContours,
+                if (MessageBox.Show(Resource1.GbPalette_BtnSelectSingle_Click_UpdatePlines, CommonMessages.LorvarelContours,
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
                     return;
 
@@ -646,7 +646,7 @@ namespace ObnoLin
                 return;
             }
 
-            if (MessageBox.Show(Resource1.GbPalette_TY4kS2CuME_Die_Folder__ + selectedFolder.Title + Resource1.GbPalette_TY4kS2CuME__und_deren_Inhalt_l_schen_, CommonMessages.LorvarelContours, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+            if (MessageBox.Show(Resource1.GbPalette_MniDeleteFolder_Click_Die_Folder__ + selectedFolder.Title + Resource1.GbPalette_MniDeleteFolder_Click__und_deren_Inhalt_l_schen_, CommonMessages.LorvarelContours, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
             {
                 return;
             }
@@ -717,7 +717,7 @@ namespace ObnoLin
                 return;
             }
             
-            if (MessageBox.Show(Resource1.GbPalette_DTzkowY4Gl_All_Inner_Coordinates_wil_you_delete_this_, CommonMessages.LorvarelContours, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+            if (MessageBox.Show(Resource1.GbPalette_MniDeleteCoordinates_Click_All_Inner_Coordinates_wil_you_delete_this_, CommonMessages.LorvarelContours, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
                 return;
             
             var mainPolyline = selectedContour.Coordinates.Split('|').First();
@@ -737,7 +737,7 @@ namespace ObnoLin
             if (selectedContour == null)
                 return;
 
-            if (MessageBox.Show(Resource1.GbPalette_Z0BT5hv0Wm_die_L_ + selectedContour.Title + Resource1.GbPalette_Z0BT5hv0Wm__wirklich_l_schen_, CommonMessages.LorvarelContours, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+            if (MessageBox.Show(Resource1.GbPalette_MniEditDelete_Click_die_L_ + selectedContour.Title + Resource1.GbPalette_MniEditDelete_Click__wirklich_l_schen_, CommonMessages.LorvarelContours, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
                 return;
 
             ContourDao.DeleteContour(selectedContour);
@@ -957,7 +957,7 @@ namespace ObnoLin
                         }
                     }
 
-                    MessageBox.Show(Resource1.ContourUpdateMessageCommpleteContent, CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    MessageBox.Show(Resource1.ContourUpdateMessageCompleteContent, CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                 }
             }
@@ -975,7 +975,7 @@ namespace ObnoLin
                 if (File.Exists(filePath))
                 {
                     File.Delete(filePath);
-                    MessageBox.Show(Resource1.OldDataRemoveed, CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    MessageBox.Show(Resource1.OldDataRemoved, CommonMessages.LorvarelContours, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
             }
             catch (Exception ex)

@@ -42,9 +42,9 @@ namespace ObnoLin {
         /// <summary>
         ///   Looks up a localized string similar to Die Übernahme der Contouren ist abgeschlossen..
         /// </summary>
-        internal static string ContourUpdateMessageCommpleteContent {
+        internal static string ContourUpdateMessageCompleteContent {
             get {
-                return ResourceManager.GetString("ContourUpdateMessageCommpleteContent", resourceCulture);
+                return ResourceManager.GetString("ContourUpdateMessageCompleteContent", resourceCulture);
             }
         }
 
@@ -114,9 +114,9 @@ namespace ObnoLin {
         /// <summary>
         ///   Looks up a localized string similar to All inner coordinates: will you delete them?.
         /// </summary>
-        internal static string GbPalette_DTzkowY4Gl_All_Inner_Coordinates_wil_you_delete_this_ {
+        internal static string GbPalette_MniDeleteCoordinates_Click_All_Inner_Coordinates_wil_you_delete_this_ {
             get {
-                return ResourceManager.GetString("GbPalette_DTzkowY4Gl_All_Inner_Coordinates_wil_you_delete_this_", resourceCulture);
+                return ResourceManager.GetString("GbPalette_MniDeleteCoordinates_Click_All_Inner_Coordinates_wil_you_delete_this_", resourceCulture);
             }
         }
 
@@ -132,54 +132,54 @@ namespace ObnoLin {
         /// <summary>
         ///   Looks up a localized string similar to Der Contour sind schon Polylines zugewiesen. Polylines neu zuweisen?.
         /// </summary>
-        internal static string GbPalette_MniMuTbug_jw35_UpdatePlines {
+        internal static string GbPalette_BtnSelectSingle_Click_UpdatePlines {
             get {
-                return ResourceManager.GetString("GbPalette_MniMuTbug_jw35_UpdatePlines", resourceCulture);
+                return ResourceManager.GetString("GbPalette_BtnSelectSingle_Click_UpdatePlines", resourceCulture);
             }
         }
 
         /// <summary>
         ///   Looks up a localized string similar to Die Folder ".
         /// </summary>
-        internal static string GbPalette_TY4kS2CuME_Die_Folder__ {
+        internal static string GbPalette_MniDeleteFolder_Click_Die_Folder__ {
             get {
-                return ResourceManager.GetString("GbPalette_TY4kS2CuME_Die_Folder__", resourceCulture);
+                return ResourceManager.GetString("GbPalette_MniDeleteFolder_Click_Die_Folder__", resourceCulture);
             }
         }
 
         /// <summary>
         ///   Looks up a localized string similar to " und deren Inhalt löschen?.
         /// </summary>
-        internal static string GbPalette_TY4kS2CuME__und_deren_Inhalt_l_schen_ {
+        internal static string GbPalette_MniDeleteFolder_Click__und_deren_Inhalt_l_schen_ {
             get {
-                return ResourceManager.GetString("GbPalette_TY4kS2CuME__und_deren_Inhalt_l_schen_", resourceCulture);
+                return ResourceManager.GetString("GbPalette_MniDeleteFolder_Click__und_deren_Inhalt_l_schen_", resourceCulture);
             }
         }
 
         /// <summary>
         ///   Looks up a localized string similar to " wirklich löschen?.
         /// </summary>
-        internal static string GbPalette_Z0BT5hv0Wm__wirklich_l_schen_ {
+        internal static string GbPalette_MniEditDelete_Click__wirklich_l_schen_ {
             get {
-                return ResourceManager.GetString("GbPalette_Z0BT5hv0Wm__wirklich_l_schen_", resourceCulture);
+                return ResourceManager.GetString("GbPalette_MniEditDelete_Click__wirklich_l_schen_", resourceCulture);
             }
         }
 
         /// <summary>
         ///   Looks up a localized string similar to Die Linie ".
         /// </summary>
-        internal static string GbPalette_Z0BT5hv0Wm_die_L_ {
+        internal static string GbPalette_MniEditDelete_Click_die_L_ {
             get {
-                return ResourceManager.GetString("GbPalette_Z0BT5hv0Wm_die_L_", resourceCulture);
+                return ResourceManager.GetString("GbPalette_MniEditDelete_Click_die_L_", resourceCulture);
             }
         }
 
         /// <summary>
         ///   Looks up a localized string similar to Die alten Daten wurden entfernt..
         /// </summary>
-        internal static string OldDataRemoveed {
+        internal static string OldDataRemoved {
             get {
-                return ResourceManager.GetString("OldDataRemoveed", resourceCulture);
+                return ResourceManager.GetString("OldDataRemoved", resourceCulture);
             }
         }
     }
