@@ -53,9 +53,9 @@ namespace ObnoLin.Entities
         /// </summary>
         internal void SplitPolylines()
         {
-            var tlines = utils.BuildPolylines(this);
-            MainLine = tlines?.FirstOrDefault();
-            InLines = tlines != null && tlines.Any() ? tlines.Skip(1).ToList() : new List<Polyline>();
+            var polylines = utils.BuildPolylines(this);
+            MainLine = polylines?.FirstOrDefault();
+            InLines = polylines != null && polylines.Any() ? polylines.Skip(1).ToList() : new List<Polyline>();
         }
 
         [BsonId]

@@ -4,7 +4,7 @@ namespace ObnoLin.Entities
 
     /// <summary>
     /// Point sent back to the service. Lower-case names match the wire fields directly. Here lat
-    /// and lng are floats while x, y and "h" are strings, the reverse of Point. Hint carries the
+    /// and lng are floats while x, y and "h" are strings, the reverse of Point. Height carries the
     /// "h" value and Index the "i" value.
     /// </summary>
     public class ExternalContourPoint
@@ -32,7 +32,7 @@ namespace ObnoLin.Entities
 
         // Координата высотности полигона
         [JsonProperty("h")]
-        public string Hint { get; set; }
+        public string Height { get; set; }
 
         // Изменяемый индекс точки, используемый для задания порядка отображения в грасписке
         [JsonProperty("i")]

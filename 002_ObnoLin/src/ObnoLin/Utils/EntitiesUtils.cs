@@ -25,17 +25,17 @@ namespace ObnoLin.Utils
 
             var coords = GetCoordsFromContour(contour);
             var cadColor = Color.FromColor(System.Drawing.Color.FromArgb(contour.Color));
-            foreach (var d in coords)
+            foreach (var values in coords)
             {
                 var i = 0;
                 var line = new Polyline();
                 line.SetDatabaseDefaults();
-                // Values are read in pairs, so an odd count in a group makes d[j] run past the end
-                // and throw.
-                for (var j = 0; j < d.Count(); j++)
+                // Values are read in pairs, so an odd count in a group makes values[j] run past the
+                // end and throw.
+                for (var j = 0; j < values.Count(); j++)
                 {
-                    var x = double.Parse(d[j++], CultureInfo.InvariantCulture);
-                    var y = double.Parse(d[j], CultureInfo.InvariantCulture);
+                    var x = double.Parse(values[j++], CultureInfo.InvariantCulture);
+                    var y = double.Parse(values[j], CultureInfo.InvariantCulture);
                     // Stored order is Y then X, so the pair is swapped back here to match
                     // EncodeCoordinates.
                     line.AddVertexAt(i++, new Point2d(y, x), 0, 0, 0);
@@ -64,7 +64,7 @@ namespace ObnoLin.Utils
         /// </summary>
         internal int EncodeCoordinates(Contour contour)
         {
-            var j = 0;
+            var vertexCount = 0;
             var res = string.Empty;
             // Vertex parameters are whole numbers, so stepping by 1 visits every vertex; a closed
             // polyline's last parameter is its first vertex again and is not written twice.
@@ -75,21 +75,21 @@ namespace ObnoLin.Utils
                     .ToString(CultureInfo.InvariantCulture) + ',';
                 res += Math.Round(contour.MainLine.GetPointAtParameter(i).X, 3, MidpointRounding.ToEven)
                     .ToString(CultureInfo.InvariantCulture) + ',';
-                j++;
+                vertexCount++;
             }
 
             res = res.TrimEnd(',');
 
-            foreach (var t in contour.InLines)
+            foreach (var inLine in contour.InLines)
             {
                 res += '|';
-                for (var i = 0; i < t.NumberOfVertices; i++)
+                for (var i = 0; i < inLine.NumberOfVertices; i++)
                 {
-                    res += Math.Round(t.GetPointAtParameter(i).Y, 3, MidpointRounding.ToEven)
+                    res += Math.Round(inLine.GetPointAtParameter(i).Y, 3, MidpointRounding.ToEven)
                         .ToString(CultureInfo.InvariantCulture) + ',';
-                    res += Math.Round(t.GetPointAtParameter(i).X, 3, MidpointRounding.ToEven)
+                    res += Math.Round(inLine.GetPointAtParameter(i).X, 3, MidpointRounding.ToEven)
                         .ToString(CultureInfo.InvariantCulture) + ',';
-                    j++;
+                    vertexCount++;
                 }
 
                 res = res.TrimEnd(',');
@@ -97,7 +97,7 @@ namespace ObnoLin.Utils
 
             contour.Coordinates = res;
 
-            return j;
+            return vertexCount;
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace ObnoLin.Utils
         {
             // The match is exact and case-sensitive; anything else, including null, counts as open
             // (2).
-            if (type == "closed")
+            if (type == GlobalConstants.NatureContourType)
                 return 1;
             return 2;
         }
