@@ -16,7 +16,7 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 
 namespace ObnoLin
 {
-    public partial class GbStart : Autodesk.AutoCAD.Runtime.IExtensionApplication
+    public partial class GbStart : IExtensionApplication
     {
         /// <summary>
         /// Shared by all commands and handlers; may be null before the first GBC or after disposal.
@@ -27,7 +27,7 @@ namespace ObnoLin
         /// <summary>
         /// Single shared list used both for inserting and for transient highlighting.
         /// </summary>
-        public static System.Collections.Generic.List<Polyline> ExternalPlines = new List<Polyline>();
+        public static List<Polyline> ExternalPlines = new List<Polyline>();
 
         public void Terminate()
         {

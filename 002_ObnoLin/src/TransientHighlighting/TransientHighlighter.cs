@@ -37,11 +37,11 @@ namespace TransientHighlighting
                 return;
             }
             
-            foreach (Polyline itemInlines in highlightsByWindow[doc.Window.Handle])
+            foreach (Polyline polyline in highlightsByWindow[doc.Window.Handle])
             {
                 // Each transient must be erased with the same object that was added, which is why
                 // the list is stored.
-                TransientManager.CurrentTransientManager.EraseTransient(itemInlines, new IntegerCollection());
+                TransientManager.CurrentTransientManager.EraseTransient(polyline, new IntegerCollection());
             }
             
             highlightsByWindow.Remove(doc.Window.Handle);
@@ -72,11 +72,11 @@ namespace TransientHighlighting
                 ed.UpdateScreen();
             }
 
-            foreach (Polyline itemInlines in ObnoLin.GbStart.ExternalPlines)
+            foreach (Polyline polyline in ObnoLin.GbStart.ExternalPlines)
             {
                 // Drawn in highlight mode with draw order 128 in every viewport, given the empty
                 // viewport collection.
-                TransientManager.CurrentTransientManager.AddTransient(itemInlines,
+                TransientManager.CurrentTransientManager.AddTransient(polyline,
                     TransientDrawingMode.Highlight, 128,
                     new IntegerCollection());
                 

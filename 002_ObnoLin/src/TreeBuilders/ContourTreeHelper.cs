@@ -111,7 +111,7 @@ namespace TreeBuilders
             var nestedFolders = folders.Where(w => w.ParentId != 0).ToList();
             foreach (var item in parentFolders)
             {
-                var a = new TreeNode
+                var folderNode = new TreeNode
                 {
                     Text = item.Title,
                     Tag = item,
@@ -121,12 +121,12 @@ namespace TreeBuilders
                 };
                 // Child folders are attached before this folder's own contours, so subfolders list
                 // above contours within each folder.
-                FillChildrenNodes(item.Id, a, nestedFolders, cmFolder, contours, cmContours);
+                FillChildrenNodes(item.Id, folderNode, nestedFolders, cmFolder, contours, cmContours);
 
                 // Контуры вложенные в папку
                 var contourNodes = CreateContourNodes(contours.Where(w => w.FolderId == item.Id), cmContours);
-                a.Nodes.AddRange(contourNodes.ToArray());
-                nodesFirstLevel.Add(a);
+                folderNode.Nodes.AddRange(contourNodes.ToArray());
+                nodesFirstLevel.Add(folderNode);
             }
             // Root folders go in first and contours with FolderId 0 after them, so loose contours
             // list below all root folders.
@@ -167,8 +167,8 @@ namespace TreeBuilders
                     SelectedImageKey = "fFolderOpen16x16.ico"
                 };
                 // Контуры вложенные в папку
-                var conours = CreateContourNodes(contours.Where(w => w.FolderId == item.Id), cmContours);
-                childNode.Nodes.AddRange(conours.ToArray());
+                var contourNodes = CreateContourNodes(contours.Where(w => w.FolderId == item.Id), cmContours);
+                childNode.Nodes.AddRange(contourNodes.ToArray());
                 // The child is attached before its own subfolders are filled, but since the
                 // recursion appends to childNode only, the final order is the same: contours
                 // first, then subfolders.
@@ -357,26 +357,26 @@ namespace TreeBuilders
                 return "Контур " + DateTime.Now.ToString(new CultureInfo("ru-RU"));
             }
 
-            TreeNodeCollection tns;
+            TreeNodeCollection siblings;
             if (treeView.SelectedNode?.Tag is Folder)
             {
-                tns = treeView.SelectedNode.Nodes;
+                siblings = treeView.SelectedNode.Nodes;
             }
             else
             {
                 // A selected root-level node or no selection means the name is checked against
                 // root nodes.
-                tns = treeView?.SelectedNode?.Parent == null ? treeView.Nodes : treeView.SelectedNode.Parent.Nodes;
+                siblings = treeView?.SelectedNode?.Parent == null ? treeView.Nodes : treeView.SelectedNode.Parent.Nodes;
             }
 
-            return GetNewName(tns, "Контур");
+            return GetNewName(siblings, "Контур");
         }
 
         /// <summary>
         /// Returns the first "name N" with N counting up from 1 that no sibling text matches.
         /// Siblings "Контур 1" and "Контур 3" give "Контур 2". Only direct siblings are compared.
         /// </summary>
-        private static string GetNewName(TreeNodeCollection tns, string name)
+        private static string GetNewName(TreeNodeCollection siblings, string name)
         {
             // добавление к имени индекса
             int count = 1;
@@ -384,10 +384,9 @@ namespace TreeBuilders
             string newName;
             do
             {
-                result = false;
                 newName = string.Format("{0} {1}", name, count++);
                 // сравнение возможных названий с существующими на дереве
-                result = tns.Cast<TreeNode>().Any(node => node.Text == newName);
+                result = siblings.Cast<TreeNode>().Any(node => node.Text == newName);
             } while (result);
             return newName;
         }

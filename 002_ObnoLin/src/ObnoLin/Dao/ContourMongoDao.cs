@@ -20,13 +20,10 @@ namespace ObnoLin.Dao
         #region Public members ================================================
         public List<Contour> GetContours()
         {
-
-            var list = new List<Contour>();
             using (var db = new LiteDatabase(_connectionString))
             {
-                list = db.GetCollection<Contour>("contours").FindAll().ToList();
+                return db.GetCollection<Contour>("contours").FindAll().ToList();
             }
-            return list;
         }
 
         public void AddContour(Contour contour)
@@ -172,9 +169,9 @@ namespace ObnoLin.Dao
         {
             // The data file lives beside the add-in assembly, so it moves with the install folder.
             // LiteDB creates the file on first open if it is absent.
-            string uriString = Path.GetDirectoryName(Assembly
+            string assemblyFolder = Path.GetDirectoryName(Assembly
                 .GetExecutingAssembly().Location);
-            _connectionString = uriString + @"\contours.liteDb";
+            _connectionString = assemblyFolder + @"\contours.liteDb";
         }
         #endregion =============================================================
     }

@@ -10,10 +10,10 @@ namespace ObnoLin.Utils
         static AppVersion()
         {
 
-            AssemblyName an = Assembly.GetExecutingAssembly().GetName();
-            Version = $"v{an.Version.Major}." +
-                               $"{an.Version.Minor}." +
-                               $"{an.Version.Build}";
+            AssemblyName assemblyName = Assembly.GetExecutingAssembly().GetName();
+            Version = $"v{assemblyName.Version.Major}." +
+                               $"{assemblyName.Version.Minor}." +
+                               $"{assemblyName.Version.Build}";
 
 
             VersionString = "Версия: " + Version;
