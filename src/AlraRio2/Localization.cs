@@ -11,7 +11,7 @@ namespace AlraRio2
         /// <summary>
         /// The request's version field, in the same "&lt;TAG: value" form as the fields after it.
         /// </summary>
-        internal const string CommGeobridgeGbtmPluginVersion = "<VERSION: {0}";
+        internal const string VersionField = "<VERSION: {0}";
 
         /// <summary>
         /// A neutral culture (language without region) cannot format numbers and dates, so the

@@ -188,7 +188,7 @@ namespace AlraRio2
                 btnConnect.Enabled = false;
                 string[] sentarr =
                 {
-                    string.Format(Localization.CommGeobridgeGbtmPluginVersion, Assembly.GetExecutingAssembly().GetName().Version),
+                    string.Format(Localization.VersionField, Assembly.GetExecutingAssembly().GetName().Version),
                     @"<COLOR: " + col,
                     @"<REQUESTED_MAP_NAME: " + txtName.Text,
                     @"<REQUESTED_MAP_COMMENT: " + txtComment.Text,
